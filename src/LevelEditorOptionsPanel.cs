@@ -59,7 +59,7 @@ public class LevelEditorOptionsPanel : MonoBehaviour
     public void Show(string levelName, bool canPlay)
     {
         // Ignored while already open or while a scale tween runs, so show and hide cannot overlap.
-        if (gameObject.activeSelf || (_tween != null && _tween.state == AbstractGoTween.TweenState.Running))
+        if (gameObject.activeSelf || (_tween != null && _tween.state == GoTweenState.Running))
             return;
 
         _levelName.text = levelName;
@@ -78,7 +78,7 @@ public class LevelEditorOptionsPanel : MonoBehaviour
 
     public void Hide()
     {
-        if (!gameObject.activeSelf || (_tween != null && _tween.state == AbstractGoTween.TweenState.Running))
+        if (!gameObject.activeSelf || (_tween != null && _tween.state == GoTweenState.Running))
             return;
 
         _tween = Go.to(_content, 0.2f, new GoTweenConfig()

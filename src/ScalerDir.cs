@@ -1,0 +1,7 @@
+public enum ScalerDir
+{
+    Right,
+    Left,
+    Up,
+    Down
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+/// <summary>
+/// Takes a camera's picture as a blurred texture, used for the level preview.
+/// </summary>
+public static class ScreenshotAndBlur
+{
+    private const int BLUR_RADIUS = 2;
+
+    public static Texture2D GetScreenshot(Camera camera, int width, int height)
+    {
+        // The renderer draws nothing here, so the camera's picture is its clear colour.
+        var pixels = new Color[width * height];
+        for (int i = 0; i < pixels.Length; i++)
+        {
+            pixels[i] = camera.backgroundColor;
+        }
+
+        pixels = Blur(pixels, width, height, 1, 0);
+        pixels = Blur(pixels, width, height, 0, 1);
+
+        var texture = new Texture2D(width, height);
+        texture.SetPixels(pixels);
+        texture.Apply();
+        return texture;
+    }
+
+    /// <summary>
+    /// One pass of a box blur along (dx, dy); pixels past the edges are left out of the average.
+    /// </summary>
+    private static Color[] Blur(Color[] pixels, int width, int height, int dx, int dy)
+    {
+        var result = new Color[pixels.Length];
+        for (int y = 0; y < height; y++)
+        {
+            for (int x = 0; x < width; x++)
+            {
+                Color sum = Color.clear;
+                int count = 0;
+                for (int k = -BLUR_RADIUS; k <= BLUR_RADIUS; k++)
+                {
+                    int px = x + k * dx;
+                    int py = y + k * dy;
+                    if (px < 0 || px >= width || py < 0 || py >= height)
+                        continue;
+                    sum += pixels[py * width + px];
+                    count++;
+                }
+                result[y * width + x] = sum / count;
+            }
+        }
+        return result;
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements); the ad service is not rebuilt. IsReady answers
+// StandInReady (false) and Show reports StandInResult (Skipped); only a test's own call sets these two members.
+using System;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult
+    {
+        Failed,
+        Skipped,
+        Finished
+    }
+
+    public class ShowOptions
+    {
+        public Action<ShowResult> resultCallback { get; set; }
+    }
+
+    public static class Advertisement
+    {
+        /// <summary>For tests only: what IsReady answers.</summary>
+        public static bool StandInReady;
+        /// <summary>For tests only: the result Show reports.</summary>
+        public static ShowResult StandInResult = ShowResult.Skipped;
+
+        public static bool isInitialized { get; private set; }
+
+        public static void Initialize(string gameId, bool testMode = false)
+        {
+            isInitialized = true;
+        }
+
+        public static bool IsReady(string placementId = null)
+        {
+            return StandInReady;
+        }
+
+        public static void Show(string placementId = null, ShowOptions options = null)
+        {
+            Debug.Log("Advertisement.Show " + placementId + ": " + StandInResult);
+            if (options != null && options.resultCallback != null)
+                options.resultCallback(StandInResult);
+        }
+    }
+}
