@@ -55,7 +55,7 @@ public static class BackupManager
         {
             backup.ItemBuyStatus.Add(item, App.UserData.GetItemBuyStatus(item));
         }
-        backup.ItemBuyStatus.Add("LevelEditor", App.UserData.GetItemBuyStatus("LevelEditor"));
+        backup.ItemBuyStatus.Add("Level Editor", App.UserData.GetItemBuyStatus("Level Editor"));
 
         backup.Customlevels.AddRange(App.CustomLevels);
         foreach (var customLevel in backup.Customlevels)

@@ -105,8 +105,8 @@ public static class Commands
             var text = t.GetComponent<Text>();
             if (button != null)
             {
-                var caption = t.GetComponentInChildren<Text>();
-                sb.Append("[" + t.name + "]" + (caption != null ? " " + caption.text : string.Empty) +
+                var captions = t.GetComponentsInChildren<Text>().Select(c => c.text).Where(c => c.Length > 0);
+                sb.Append("[" + t.name + "] " + string.Join(" | ", captions) +
                           (button.interactable ? string.Empty : " (disabled)") + "\n");
             }
             else if (input != null)

@@ -33,21 +33,27 @@ public static class Wiring
     private static Component Add(GameObject go, Type type)
     {
         var c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
-        // Buttons carry a caption, as the game's button prefabs do.
-        if (c is Button || c.GetComponent<Button>() != null)
-            if (go.GetComponentInChildren<Text>(true) == null)
-            {
-                var caption = new GameObject("Text").AddComponent<Text>();
-                caption.transform.SetParent(go.transform, false);
-                caption.text = go.name;
-            }
+        if (c is UnityEngine.EventSystems.UIBehaviour || c.GetComponent<Selectable>() != null)
+            go.AddComponent<RectTransform>();
+        return c;
+    }
+
+    /// <summary>Buttons carry a caption, as the game's button prefabs do.</summary>
+    private static T Caption<T>(T c) where T : Component
+    {
+        if (c.GetComponent<Button>() != null && c.GetComponentInChildren<Text>(true) == null)
+        {
+            var caption = new GameObject("Text").AddComponent<Text>();
+            caption.transform.SetParent(c.transform, false);
+            caption.text = c.name;
+        }
         return c;
     }
 
     public static T Fill<T>(T component, int depth = 0) where T : Component
     {
         if (depth > 6)
-            return component;
+            return Caption(component);
         foreach (var f in Fields(component.GetType()))
         {
             var value = f.GetValue(component);
@@ -68,7 +74,7 @@ public static class Wiring
             else if (typeof(Component).IsAssignableFrom(type))
                 f.SetValue(component, Existing(type) ?? NewPart(component, name, type, f.Name.EndsWith("Prefab"), depth));
         }
-        return component;
+        return Caption(component);
     }
 
     private static Component NewPart(Component owner, string name, Type type, bool prefab, int depth)
@@ -81,12 +87,12 @@ public static class Wiring
         return Fill(Add(go, type), depth + 1);
     }
 
-    /// <summary>The scene's own object of a game script type or a camera, when there is one.</summary>
+    /// <summary>The scene's own root object of a game script type or a camera, when there is one.</summary>
     private static Component Existing(Type type)
     {
         if (type.Assembly != GameAssembly && type != typeof(Camera))
             return null;
-        return Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.GetType() == type);
+        return Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(c => c.GetType() == type && c.transform.parent == null);
     }
 
     private static IEnumerable<FieldInfo> Fields(Type type)

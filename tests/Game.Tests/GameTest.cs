@@ -9,7 +9,7 @@ using Xunit;
 /// <summary>
 /// Base of the job tests: the game runs on the engine stand-in with the start's scenes, in a temporary data
 /// folder four levels deep (BackupManager writes four levels up), and is driven by the start's typed commands.
-/// The game's static state lives for the process, so each test starts again from the splash.
+/// The game's static state lives for the process, so each test starts again from the splash with no saved files.
 /// </summary>
 public abstract class GameTest
 {
@@ -20,6 +20,17 @@ public abstract class GameTest
     {
         Host.DataPath = Data;
         World.Register();
+    }
+
+    protected GameTest()
+    {
+        Host.Reset();
+        Directory.Delete(Path.Combine(Data, "../../../.."), true);
+        Host.DataPath = Data;
+        App.ReplaysData.Clear();
+        App.CustomLevels.Clear();
+        App.CustomLevel = null;
+        Host.Log.Clear();
     }
 
     /// <summary>Runs typed commands, as a player types them into the start.</summary>

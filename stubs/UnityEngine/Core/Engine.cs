@@ -25,7 +25,7 @@ namespace UnityEngine
         /// <summary>When set, Debug output is also written here (the start echoes warnings and errors).</summary>
         public static TextWriter Echo;
 
-        public static bool QuitRequested { get; internal set; }
+        public static bool QuitRequested { get; set; }
 
         public static string DataPath
         {
@@ -67,6 +67,15 @@ namespace UnityEngine
         /// <summary>While the returned scope is open nothing is awoken: objects are built as a scene or a prefab
         /// is, and the scene objects made in it wake up when it closes.</summary>
         public static IDisposable Building() => new BuildScope();
+
+        /// <summary>Destroys every object, kept ones too, for a fresh start in the same process (tests).</summary>
+        public static void Reset()
+        {
+            Engine.Reset();
+            ResetInput();
+            QuitRequested = false;
+            Time.timeScale = 1f;
+        }
 
         /// <summary>Loads a scene at once (the start uses it for the first scene).</summary>
         public static void LoadScene(string name) => Engine.LoadNow(name);
@@ -112,6 +121,15 @@ namespace UnityEngine
         private static bool _inEndOfFrame;
 
         internal static void Register(GameObject go) => _objects.Add(go);
+
+        internal static void Reset()
+        {
+            foreach (var go in SceneObjects().Where(g => g.transform._parent == null).ToArray())
+                DestroyNow(go);
+            _coroutines.Clear();
+            _destroyQueue.Clear();
+            _pendingScene = null;
+        }
 
         internal static IEnumerable<GameObject> SceneObjects() =>
             _objects.ToArray().Where(go => !go._destroyed && !go.IsAsset);
