@@ -42,6 +42,9 @@ public static partial class World
 
         var properties = Make<LevelEditorItemPropertiesPanel>("levelEditorItemPropertiesPanel", canvas.transform);
         properties.gameObject.AddComponent<RectTransform>();
+        var slider = Child<Slider>(properties.transform, "slider");
+        Set(properties, "_slider", slider);
+        Set(properties, "_sliderText", Child<Text>(slider, "sliderText"));
         Set(editor, "_levelEditorItemPropertiesPanel", Fill(properties));
 
         var optionsPanel = Make<LevelEditorOptionsPanel>("levelEditorOptionsPanel", canvas.transform);
@@ -56,6 +59,8 @@ public static partial class World
         foreach (var name in new[] { "Block", "Saw", "Crate" })
         {
             var item = EditorItem(name, null, order++, name != "Crate");
+            // Above the smallest size the scale handles accept, as the game's item prefabs are.
+            item.transform.localScale = new Vector3(2, 2, 1);
             var content = Get<Transform>(item, "_content");
             if (name == "Block")
                 Ground("block", content, Vector3.zero, Vector3.one);

@@ -60,6 +60,7 @@ public static partial class World
         foreach (var (name, price) in new[] { (CarName, 0), ("Bike", 300) })
         {
             var vehicle = Shop(new GameObject(name).AddComponent<Vehicle>(), price);
+            Set(vehicle, "_addDollHoldersBreakForce", 500);
             var body = Body("body", vehicle.transform, Vector3.zero, new Vector3(3, 1, 1));
             body.isKinematic = true;
             body.gameObject.AddComponent<VehiclePart>();

@@ -35,7 +35,14 @@ public static partial class World
 
         var levels = Make<LevelsScreen>("LevelsScreen", manager.transform);
         var levelPanel = Make<LevelSelectPanel>("levelSelectPanel", levels.transform);
-        Set(levelPanel, "_elementPrefab", Prefab<LevelScrollElement>("LevelElement"));
+        // The price and lock image sit on the lock, so a bought level shows no price.
+        var levelElement = new GameObject("LevelElement", typeof(RectTransform)).AddComponent<LevelScrollElement>();
+        Set(levelElement, "_text", Child<Text>(levelElement, "text"));
+        var levelLock = Node("lock", levelElement.transform);
+        Set(levelElement, "_lock", levelLock);
+        Set(levelElement, "_lockImage", Child<Image>(levelLock.transform, "lockImage"));
+        Set(levelElement, "_buyPrice", Child<Text>(levelLock.transform, "buyPrice"));
+        Set(levelPanel, "_elementPrefab", Host.MarkAsset(Fill(levelElement)));
         var levelContent = Node("content", levelPanel.transform).AddComponent<RectTransform>();
         Set(levelPanel, "_content", levelContent);
         Set(levelPanel, "_comingSoon", Node("comingSoon", levelContent).AddComponent<RectTransform>());

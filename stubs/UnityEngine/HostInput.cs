@@ -30,6 +30,7 @@ namespace UnityEngine
         /// </summary>
         public static void Hover(GameObject target)
         {
+            target = Hit(target);
             if (target != null && !IsUi(target))
             {
                 SetWorldHover(target);
@@ -43,13 +44,16 @@ namespace UnityEngine
         /// <summary>The pointer moves onto target and the left button goes down there; it stays held until PointerUp.</summary>
         public static void PointerDown(GameObject target)
         {
+            target = Hit(target);
             Hover(target);
             Input.SetMouseButton(0, true);
+            if (target == null)
+                return;
             if (IsUi(target))
             {
                 _uiPress = Execute<IPointerDownHandler>(target, h => h.OnPointerDown(EventData())) ?? HandlerObject<IPointerClickHandler>(target);
             }
-            else if (target.activeInHierarchy)
+            else
             {
                 _worldPress = target;
                 target.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
@@ -62,6 +66,7 @@ namespace UnityEngine
         /// </summary>
         public static void PointerUp(GameObject target)
         {
+            target = Hit(target);
             Hover(target);
             Input.SetMouseButton(0, false);
             GameObject uiPress = _uiPress, worldPress = _worldPress;
@@ -80,10 +85,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Enter, down, up, click on target; exit follows when the pointer moves elsewhere.</summary>
+        /// <summary>
+        /// Enter and down on target, one frame (so scripts see GetMouseButtonDown before the release, as with a real
+        /// click), then up and click; exit follows when the pointer moves elsewhere.
+        /// </summary>
         public static void Click(GameObject target)
         {
             PointerDown(target);
+            Step();
             PointerUp(target);
         }
 
@@ -93,6 +102,9 @@ namespace UnityEngine
             _uiHover = _worldHover = _uiPress = _worldPress = null;
             Input.Reset();
         }
+
+        /// <summary>An inactive object cannot be under the pointer.</summary>
+        private static GameObject Hit(GameObject target) => target != null && target.activeInHierarchy ? target : null;
 
         private static bool IsUi(GameObject target) =>
             target.transform is RectTransform || HandlerObject<IEventSystemHandler>(target) != null;

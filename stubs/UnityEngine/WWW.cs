@@ -10,7 +10,8 @@ namespace UnityEngine
 {
     public class WWW : IDisposable
     {
-        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
+        // One client per request, so each takes the process's proxy setting of its time.
+        private readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
         private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
         private volatile bool _done;
@@ -25,7 +26,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    using (var response = await Client.GetAsync(url, _cancel.Token))
+                    using (var response = await _client.GetAsync(url, _cancel.Token))
                     {
                         response.EnsureSuccessStatusCode();
                         _bytes = await response.Content.ReadAsByteArrayAsync(_cancel.Token);
@@ -52,6 +53,7 @@ namespace UnityEngine
         public void Dispose()
         {
             _cancel.Cancel();
+            _client.Dispose();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +32,21 @@ public abstract class GameTest
         App.CustomLevels.Clear();
         App.CustomLevel = null;
         Host.Log.Clear();
+        // A new data folder is a first start: App marks the free items bought, as it does at each start, and the
+        // saved values are back at their defaults. Game's choices outlive its scene: on foot, first doll, no props.
+        foreach (var (names, prices) in new[] { (App.LevelNames, App.LevelPrices), (App.PropNames, App.PropPrices),
+                     (App.VehicleNames, App.VehiclePrices), (App.DollNames, App.DollPrices) })
+            for (var i = 0; i < names.Count; i++)
+                if (prices[i] <= 0)
+                    App.UserData.SetAndSaveItemBuyStatus(names[i], true);
+        App.UserData.Coins.SetAndSave(100);
+        App.UserData.GoalIndex.SetAndSave(0);
+        App.UserData.GoalValue.SetAndSave(0);
+        App.UserData.Sound.SetAndSave(true);
+        App.UserData.SlowMo.SetAndSave(true);
+        foreach (var (field, value) in new (string, object)[] { ("_propNames", null), ("_vehicleName", null), ("_dollName", null),
+                     ("_poseIndex", 0), ("_dismountsToVideo", 0), ("_isManualMode", false) })
+            typeof(Game).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
     }
 
     /// <summary>Runs typed commands, as a player types them into the start.</summary>
