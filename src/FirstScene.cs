@@ -44,6 +44,9 @@ public class FirstScene : MonoBehaviour
 		// loads.
 		try
 		{
+			// A backup loaded from the menu starts the game here again: the lists are read anew.
+			App.ReplaysData.Clear();
+			App.CustomLevels.Clear();
 			string[] rn		= ReplayManager.LoadReplaysNames();
 			for (int i = 0; i < rn.Length; i++)
 			{

@@ -4,7 +4,7 @@ namespace PlayerPrefsExtended
 {
     public class PlayerPrefFloat : PlayerPref<float>
     {
-        public PlayerPrefFloat(string key, bool load, float defaultValue = 0f) : base(key, load, defaultValue) { }
+        public PlayerPrefFloat(string key, bool load) : base(key, load, 0f) { }
 
         public void Add(float amount) => Value += amount;
 

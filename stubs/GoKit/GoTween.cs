@@ -50,7 +50,7 @@ public class GoTween : AbstractGoTween
     private float _time;
     private int _iteration;
 
-    public GoTween(object target, float duration, GoTweenConfig config, Action<AbstractGoTween> onComplete = null)
+    public GoTween(object target, float duration, GoTweenConfig config)
     {
         this.target = target;
         _duration = duration;
@@ -61,7 +61,7 @@ public class GoTween : AbstractGoTween
         _isFrom = config.isFrom;
         updateType = config.updateType;
         _properties = new List<GoTweenProperty>(config.properties);
-        _onComplete = onComplete ?? config.onCompleteHandler;
+        _onComplete = config.onCompleteHandler;
         _onIterationStart = config.onIterationStartHandler;
         _onUpdate = config.onUpdateHandler;
 

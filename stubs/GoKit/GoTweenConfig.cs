@@ -23,9 +23,9 @@ public class GoTweenConfig
         return add(new GoTweenProperty("position", false, endValue, isRelative));
     }
 
-    public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
+    public GoTweenConfig localPosition(Vector3 endValue)
     {
-        return add(new GoTweenProperty("localPosition", false, endValue, isRelative));
+        return add(new GoTweenProperty("localPosition", false, endValue, false));
     }
 
     public GoTweenConfig scale(float endValue, bool isRelative = false)
@@ -48,14 +48,14 @@ public class GoTweenConfig
         return add(new GoTweenProperty(propertyName, true, endValue, isRelative));
     }
 
-    public GoTweenConfig colorProp(string propertyName, Color endValue, bool isRelative = false)
+    public GoTweenConfig colorProp(string propertyName, Color endValue)
     {
-        return add(new GoTweenProperty(propertyName, true, endValue, isRelative));
+        return add(new GoTweenProperty(propertyName, true, endValue, false));
     }
 
-    public GoTweenConfig vector2Prop(string propertyName, Vector2 endValue, bool isRelative = false)
+    public GoTweenConfig vector2Prop(string propertyName, Vector2 endValue)
     {
-        return add(new GoTweenProperty(propertyName, true, endValue, isRelative));
+        return add(new GoTweenProperty(propertyName, true, endValue, false));
     }
 
     public GoTweenConfig vector3Prop(string propertyName, Vector3 endValue, bool isRelative = false)

@@ -29,6 +29,10 @@ public static partial class World
         Set(main, "_optionsButtonsTransform", options);
         foreach (var name in new[] { "sound", "slowmo", "statistics", "backup", "customization" })
             Set(main, "_" + name + "Button", Child<Button>(options, name + "Button"));
+        var editorLock = Node("editorLock", main.transform);
+        Set(main, "_editorLock", editorLock);
+        Set(main, "_editorLockCoinsText", Child<Text>(editorLock.transform, "editorLockCoinsText"));
+        Set(main, "_editorLockImage", Node("editorLockImage", editorLock.transform).transform);
         Set(main, "_showBack", false);
         Fill(main);
         options.gameObject.SetActive(false);

@@ -6,7 +6,6 @@ namespace UnityEngine.Advertisements
 {
     public enum ShowResult
     {
-        Failed,
         Skipped,
         Finished
     }
@@ -23,11 +22,8 @@ namespace UnityEngine.Advertisements
         /// <summary>For tests only: the result Show reports.</summary>
         public static ShowResult StandInResult = ShowResult.Skipped;
 
-        public static bool isInitialized { get; private set; }
-
-        public static void Initialize(string gameId, bool testMode = false)
+        public static void Initialize(string gameId)
         {
-            isInitialized = true;
         }
 
         public static bool IsReady(string placementId = null)

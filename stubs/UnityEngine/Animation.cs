@@ -30,12 +30,6 @@ namespace UnityEngine
     {
         private List<Keyframe> _keys = new List<Keyframe>();
 
-        public Keyframe[] keys
-        {
-            get => _keys.ToArray();
-            set => _keys = new List<Keyframe>(value);
-        }
-
         public int length => _keys.Count;
 
         public int AddKey(float time, float value)
@@ -94,8 +88,6 @@ namespace UnityEngine
         public float time;
         public string functionName;
         public int intParameter;
-        public float floatParameter;
-        public string stringParameter;
     }
 
     public class AnimationClip : Object

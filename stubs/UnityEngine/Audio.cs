@@ -32,7 +32,6 @@ namespace UnityEngine
         public float volume { get => _volume; set => _volume = Mathf.Clamp01(value); }
         public float pitch { get => _pitch; set => _pitch = value; }
         public float pan { get => _pan; set => _pan = Mathf.Clamp(value, -1f, 1f); }
-        public float panStereo { get => pan; set => pan = value; }
 
         public bool isPlaying => _playing;
 
@@ -47,12 +46,6 @@ namespace UnityEngine
         public void Pause()
         {
             _playing = false;
-        }
-
-        public void UnPause()
-        {
-            if (clip != null && isActiveAndEnabled)
-                _playing = true;
         }
 
         public void Stop()

@@ -35,12 +35,9 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
-        public Vector2 position;
         public InputButton button;
     }
 

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
-
         public void RemoveAllListeners() => _listeners.Clear();
 
         /// <summary>Calls the listeners registered when Invoke starts, in the order they were added.</summary>
@@ -30,8 +28,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => _listeners.Remove(call);
 
         public void RemoveAllListeners() => _listeners.Clear();
 

@@ -17,10 +17,6 @@ namespace UnityEngine
     {
         public static Color color = Color.white;
 
-        public static void DrawLine(Vector3 from, Vector3 to)
-        {
-        }
-
         public static void DrawWireCube(Vector3 center, Vector3 size)
         {
         }

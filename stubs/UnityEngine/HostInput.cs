@@ -1,4 +1,4 @@
-// Stand-in for the input devices and Unity's event system: the host sets the mouse, wheel and keys, and moves,
+// Stand-in for the input devices and Unity's event system: the host sets the mouse position, and moves,
 // presses and releases the pointer on objects. UI objects get the EventSystems pointer events, world objects
 // (no RectTransform, no pointer handler) get OnMouseEnter/Down/Up/UpAsButton/Exit messages.
 using System;
@@ -15,13 +15,6 @@ namespace UnityEngine
         private static GameObject _worldPress;
 
         public static void SetMousePosition(Vector2 position) => Input.mousePosition = position;
-
-        public static void SetMouseButton(bool down, int button = 0) => Input.SetMouseButton(button, down);
-
-        /// <summary>The wheel turned by y notches (positive is up) during the next frame.</summary>
-        public static void SetScroll(float y) => Input.mouseScrollDelta = new Vector2(0, y);
-
-        public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
 
         /// <summary>
         /// The pointer moves onto target (null: onto nothing). Exit goes to the objects it left and enter to the
@@ -85,17 +78,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Enter and down on target, one frame (so scripts see GetMouseButtonDown before the release, as with a real
-        /// click), then up and click; exit follows when the pointer moves elsewhere.
-        /// </summary>
-        public static void Click(GameObject target)
-        {
-            PointerDown(target);
-            Step();
-            PointerUp(target);
-        }
-
         /// <summary>No buttons, keys, wheel or hovered objects; the mouse at the origin (for a fresh start).</summary>
         public static void ResetInput()
         {
@@ -110,7 +92,7 @@ namespace UnityEngine
             target.transform is RectTransform || HandlerObject<IEventSystemHandler>(target) != null;
 
         private static PointerEventData EventData() =>
-            new PointerEventData { position = Input.mousePosition, button = PointerEventData.InputButton.Left };
+            new PointerEventData { button = PointerEventData.InputButton.Left };
 
         private static void SetWorldHover(GameObject target)
         {

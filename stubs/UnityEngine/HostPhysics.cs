@@ -5,32 +5,31 @@ namespace UnityEngine
     public enum HostContact
     {
         Enter,
-        Stay,
         Exit
     }
 
     public static partial class Host
     {
         /// <summary>
-        /// A contact between a and b: each side gets OnCollisionEnter/Stay/Exit with a Collision describing the
-        /// other. relativeVelocity is a's velocity relative to b (b gets it negated); the point defaults to a's
+        /// A contact between a and b: each side gets OnCollisionEnter with a Collision describing the
+        /// other. relativeVelocity is a's velocity relative to b (b gets it negated); the point is a's
         /// position and the normal points from b towards a (negated for b).
         /// </summary>
-        public static void Hit(GameObject a, GameObject b, Vector3 relativeVelocity, Vector3? point = null, HostContact phase = HostContact.Enter)
+        public static void Hit(GameObject a, GameObject b, Vector3 relativeVelocity)
         {
-            Vector3 p = point ?? a.transform.position;
+            Vector3 p = a.transform.position;
             Vector3 normal = (a.transform.position - b.transform.position).normalized;
             if (normal == Vector3.zero)
                 normal = relativeVelocity == Vector3.zero ? Vector3.up : -relativeVelocity.normalized;
 
-            string message = "OnCollision" + phase;
-            var toA = MakeCollision(a, b, relativeVelocity, p, normal);
-            var toB = MakeCollision(b, a, -relativeVelocity, p, -normal);
+            string message = "OnCollisionEnter";
+            var toA = MakeCollision(b, relativeVelocity, p, normal);
+            var toB = MakeCollision(a, -relativeVelocity, p, -normal);
             a.SendMessage(message, toA, SendMessageOptions.DontRequireReceiver);
             b.SendMessage(message, toB, SendMessageOptions.DontRequireReceiver);
         }
 
-        /// <summary>a and b overlap as triggers: each gets OnTriggerEnter/Stay/Exit with the other's collider.</summary>
+        /// <summary>a and b overlap as triggers: each gets OnTriggerEnter/Exit with the other's collider.</summary>
         public static void Trigger(GameObject a, GameObject b, HostContact phase = HostContact.Enter)
         {
             string message = "OnTrigger" + phase;
@@ -47,18 +46,17 @@ namespace UnityEngine
             Object.Destroy(joint);
         }
 
-        private static Collision MakeCollision(GameObject self, GameObject other, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
+        private static Collision MakeCollision(GameObject other, Vector3 relativeVelocity, Vector3 point, Vector3 normal)
         {
             Collider otherCollider = other.GetComponent<Collider>();
             return new Collision
             {
                 gameObject = other,
-                collider = otherCollider,
                 rigidbody = otherCollider != null ? otherCollider.attachedRigidbody : other.GetComponentInParent<Rigidbody>(),
                 relativeVelocity = relativeVelocity,
                 contacts = new[]
                 {
-                    new ContactPoint { point = point, normal = normal, thisCollider = self.GetComponent<Collider>(), otherCollider = otherCollider }
+                    new ContactPoint { point = point, normal = normal }
                 }
             };
         }

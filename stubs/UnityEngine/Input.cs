@@ -1,5 +1,5 @@
-// Stand-in for Unity's Input and Screen: the mouse, wheel and keys are set by the host (HostInput.cs); there are
-// no touches. The screen has a fixed size.
+// Stand-in for Unity's Input and Screen: the mouse is set by the host (HostInput.cs); no wheel turns, no key is
+// held and there are no touches. The screen has a fixed size.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +13,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
     }
 
@@ -23,8 +22,6 @@ namespace UnityEngine
         private static readonly bool[] _down = new bool[3];
         private static readonly bool[] _up = new bool[3];
         private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _keysUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
@@ -40,10 +37,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => _keys.Contains(key);
 
-        public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
-
-        public static bool GetKeyUp(KeyCode key) => _keysUp.Contains(key);
-
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
 
         internal static void SetMouseButton(int button, bool down)
@@ -58,19 +51,11 @@ namespace UnityEngine
                 _up[button] = true;
         }
 
-        internal static void SetKey(KeyCode key, bool down)
-        {
-            if (down ? _keys.Add(key) : _keys.Remove(key))
-                (down ? _keysDown : _keysUp).Add(key);
-        }
-
-        /// <summary>Ends the per-frame flags (button and key down/up, wheel); the loop calls it at the end of each frame.</summary>
+        /// <summary>Ends the per-frame flags (button down/up, wheel); the loop calls it at the end of each frame.</summary>
         internal static void ResetFrameInput()
         {
             Array.Clear(_down, 0, _down.Length);
             Array.Clear(_up, 0, _up.Length);
-            _keysDown.Clear();
-            _keysUp.Clear();
             mouseScrollDelta = Vector2.zero;
         }
 

@@ -9,10 +9,8 @@ namespace UnityEngine
         public Color startColor = Color.white;
         public bool loop = true;
 
-        [NonSerialized] private bool _playing;
         [NonSerialized] private int _count;
 
-        public bool isPlaying => _playing;
         public int particleCount => _count;
 
         public void Emit(int count)
@@ -20,16 +18,12 @@ namespace UnityEngine
             _count += count;
         }
 
-        public void Play(bool withChildren = true)
+        public void Play()
         {
-            foreach (var system in Systems(withChildren))
-                system._playing = true;
         }
 
         public void Stop(bool withChildren = true)
         {
-            foreach (var system in Systems(withChildren))
-                system._playing = false;
         }
 
         public void Clear(bool withChildren = true)

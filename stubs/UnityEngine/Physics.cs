@@ -19,8 +19,7 @@ namespace UnityEngine
     public enum RigidbodyInterpolation
     {
         None,
-        Interpolate,
-        Extrapolate
+        Interpolate
     }
 
     public partial class Component
@@ -32,7 +31,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic;
-        public bool useGravity = true;
         public Vector3 velocity;
         public Vector3 angularVelocity;
         public float mass = 1f;
@@ -59,30 +57,20 @@ namespace UnityEngine
                 velocity += Change(force, mode);
         }
 
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        public void AddRelativeForce(Vector3 force)
         {
-            AddForce(new Vector3(x, y, z), mode);
+            AddForce(transform.rotation * force);
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(transform.rotation * force, mode);
-        }
-
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        public void AddTorque(Vector3 torque)
         {
             if (!isKinematic)
-                angularVelocity += Change(torque, mode);
+                angularVelocity += Change(torque, ForceMode.Force);
         }
 
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force)
+        public void AddTorque(float x, float y, float z)
         {
-            AddTorque(new Vector3(x, y, z), mode);
+            AddTorque(new Vector3(x, y, z));
         }
 
         public void MovePosition(Vector3 position)
@@ -125,7 +113,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
@@ -181,36 +168,22 @@ namespace UnityEngine
     public struct JointSpring
     {
         public float spring;
-        public float damper;
         public float targetPosition;
-    }
-
-    public struct JointLimits
-    {
-        public float min;
-        public float max;
     }
 
     /// <summary>Holds its settings only; the host breaks a joint through Host.BreakJoint.</summary>
     public class Joint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor;
-        public Vector3 connectedAnchor;
-        public Vector3 axis = Vector3.right;
         public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
-        public bool enableCollision;
     }
 
     public class HingeJoint : Joint
     {
         public JointMotor motor;
         public JointSpring spring;
-        public JointLimits limits;
         public bool useMotor;
         public bool useSpring;
-        public bool useLimits;
     }
 
     public class FixedJoint : Joint
@@ -221,17 +194,13 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public Collider thisCollider;
-        public Collider otherCollider;
     }
 
-    /// <summary>One side's view of a contact: the other object, its body and collider, built by the host.</summary>
+    /// <summary>One side's view of a contact: the other object and its body, built by the host.</summary>
     public class Collision
     {
         public GameObject gameObject { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform => gameObject != null ? gameObject.transform : null;
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
     }

@@ -8,23 +8,13 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
 
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material m_Material;
-
-        public bool enabled
-        {
-            get => m_Enabled;
-            set => m_Enabled = value;
-        }
-
-        public int sortingOrder;
 
         [NonSerialized] private bool _ownMaterial;
 
@@ -46,19 +36,6 @@ namespace UnityEngine
                 _ownMaterial = true;
             }
         }
-
-        public Material sharedMaterial
-        {
-            get => m_Material;
-            set
-            {
-                m_Material = value;
-                _ownMaterial = false;
-            }
-        }
-
-        /// <summary>From the transform: centred on its position, lossyScale in size.</summary>
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
     public class SpriteRenderer : Renderer
@@ -72,7 +49,6 @@ namespace UnityEngine
         }
 
         public Sprite sprite;
-        public bool flipX;
     }
 
     public class Material : Object
@@ -96,18 +72,11 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
-        /// <summary>pivot is given relative to rect (0..1) and kept in pixels, as Unity reports it.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0) =>
             new Sprite
             {
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit
+                texture = texture
             };
     }
 
@@ -127,23 +96,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             Resize(width, height);
         }
-
-        public TextureFormat format { get; private set; }
-
-        public Color GetPixel(int x, int y) =>
-            _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && x < width && y >= 0 && y < height)
-                _pixels[y * width + x] = color;
-        }
-
-        /// <summary>A copy of all pixels, row by row from the bottom.</summary>
-        public Color[] GetPixels() => (Color[])_pixels.Clone();
 
         public void SetPixels(Color[] colors)
         {
@@ -153,10 +107,6 @@ namespace UnityEngine
         }
 
         public void Apply()
-        {
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false)
         {
         }
 

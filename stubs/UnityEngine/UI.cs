@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -73,10 +72,7 @@ namespace UnityEngine.UI
         public enum Mode
         {
             None = 0,
-            Horizontal = 1,
-            Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            Automatic = 3
         }
 
         public Mode mode { get; set; }
@@ -87,9 +83,7 @@ namespace UnityEngine.UI
         public enum Transition
         {
             None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint
         }
 
         public bool interactable = true;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's WWW: a real HTTP GET run in the background. isDone turns true when it ends, also on
-// failure (then text is "" and error says why).
+// failure (then text is "").
 using System;
 using System.Net.Http;
 using System.Text;
@@ -17,11 +17,9 @@ namespace UnityEngine
         private volatile bool _done;
         private byte[] _bytes = new byte[0];
         private string _text = "";
-        private string _error;
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(async () =>
             {
                 try
@@ -33,9 +31,8 @@ namespace UnityEngine
                         _text = Encoding.UTF8.GetString(_bytes);
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    _error = ex.Message;
                 }
                 finally
                 {
@@ -44,11 +41,8 @@ namespace UnityEngine
             });
         }
 
-        public string url { get; private set; }
         public bool isDone => _done;
         public string text => _done ? _text : "";
-        public byte[] bytes => _done ? _bytes : new byte[0];
-        public string error => _done ? _error : null;
 
         public void Dispose()
         {

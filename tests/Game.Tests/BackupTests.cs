@@ -14,12 +14,11 @@ using Xunit;
 /// <summary>Jobs 12 and 13: the backup dialogs of the options panel, and the announcements of the first menu visit.</summary>
 public class BackupTests : GameTest
 {
-    private static readonly string BackupFile = Path.Combine(Data, "../../../../StickmanDismounting.bak");
-
     [Fact]
     public void BackupSavedAfterBuyingTheEditorRestoresItAndAMissingBackupIsSaid()
     {
         App.UserData.Coins.SetAndSave(100500);
+        CustomLevelsManager.SaveLevel(new CustomLevel("Hill"));
         StartToMenu();
         Do("click editorButton", "wait 1", "click okButton", "wait 1");
         Assert.True(App.UserData.GetItemBuyStatus("Level Editor"));
@@ -35,7 +34,7 @@ public class BackupTests : GameTest
         Do("click backupButton", "wait 1", "click okButton", "wait 1");
         Assert.Contains(Sl.GetValue("SaveBackupDialog"), Screen);
         Do("click okButton", "wait 1");
-        Assert.True(File.Exists(BackupFile));
+        Assert.Single(Directory.GetFiles(Path.Combine(Data, "../../../.."), "*.bak"));
 
         // The progress is lost, then the backup is loaded and the game starts again from the splash.
         App.UserData.Coins.SetAndSave(0);
@@ -49,6 +48,7 @@ public class BackupTests : GameTest
         Do("wait 4");
         Assert.Equal("Menu", Host.ActiveScene);
         Assert.DoesNotContain("[editorButton] editorButton (disabled)", Screen);
+        Assert.Equal("Hill", Assert.Single(App.CustomLevels).Name);
     }
 
     private const string Notices =

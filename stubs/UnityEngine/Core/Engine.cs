@@ -338,12 +338,6 @@ namespace UnityEngine
                 }
         }
 
-        internal static IEnumerator InvokeLater(MonoBehaviour owner, string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Call(owner, method);
-        }
-
         private static void Advance(Coroutine c)
         {
             while (!c._done)
@@ -382,8 +376,6 @@ namespace UnityEngine
                 c._waitFrame = Time.frameCount;
                 if (y is WaitForSeconds s)
                     c._waitUntil = Time.time + s._seconds;
-                else if (y is WaitForSecondsRealtime r)
-                    c._waitUntil = Time.realtimeSinceStartup + r._seconds;
                 else if (y is WaitForEndOfFrame && _inEndOfFrame)
                     c._waitFrame = Time.frameCount + 1;
                 else if (y is WaitForFixedUpdate)
@@ -418,8 +410,6 @@ namespace UnityEngine
                     return Time.frameCount > c._waitFrame;
                 case WaitForSeconds _:
                     return Time.time >= c._waitUntil;
-                case WaitForSecondsRealtime _:
-                    return Time.realtimeSinceStartup >= c._waitUntil;
                 case Coroutine other:
                     return other._done;
                 case WaitForEndOfFrame _:
@@ -461,7 +451,6 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
             Time.realtimeSinceStartup += dt;
             var delta = dt * Time.timeScale;
             Time.deltaTime = delta;
@@ -473,7 +462,6 @@ namespace UnityEngine
             while (Time.timeScale > 0 && _fixedAccum >= Time.fixedDeltaTime)
             {
                 _fixedAccum -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 CallAll("FixedUpdate");
                 _fixedCount++;
@@ -647,17 +635,16 @@ namespace UnityEngine
         }
     }
 
+    public enum SystemLanguage { English, Russian, Ukrainian, Belarusian }
+
     public static class Time
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         private static float _timeScale = 1f;
 
@@ -668,9 +655,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SystemLanguage { English, Russian, Ukrainian, Belarusian, Unknown }
-
-    public enum RuntimePlatform { LinuxPlayer, Android }
 
     public static class Application
     {
@@ -689,8 +673,6 @@ namespace UnityEngine
         }
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static string loadedLevelName => Engine.ActiveScene;
         public static int loadedLevel => Host.SceneOrder.IndexOf(Engine.ActiveScene);
 
@@ -712,14 +694,11 @@ namespace UnityEngine
         public TextAsset() { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty);
     }
 
     public static class Resources
     {
         private static string Key(string path) => path.Replace('\\', '/').Trim('/');
-
-        public static Object Load(string path) => Load(path, typeof(Object));
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
@@ -740,8 +719,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 
         public static Object[] LoadAll(string path, Type type)
         {
@@ -815,8 +792,6 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) => Values.Remove(key);
 
-        public static void DeleteAll() => Values.Clear();
-
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -835,14 +810,12 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(string.Empty, message);
         public static void Log(object message, Object context) => Write(string.Empty, message);
-        public static void LogFormat(string format, params object[] args) => Write(string.Empty, string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogWarning(object message, Object context) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogException(Exception exception) => Write("Exception: ", exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -864,24 +837,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class MultilineAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : Attribute { }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -897,18 +852,11 @@ namespace UnityEngine
         public AddComponentMenu(string menuName) { }
     }
 
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ContextMenu : Attribute
     {
         public ContextMenu(string itemName) { }
     }
 
-    public enum KeyCode
-    {
-        None, Backspace, Tab, Return, Escape, Space, Plus, Minus, Equals, KeypadPlus, KeypadMinus, PageUp, PageDown,
-        UpArrow, DownArrow, LeftArrow, RightArrow, A, D, S, W, Q, E, Z, X, Mouse0, Mouse1
-    }
+    public enum KeyCode { None }
 }

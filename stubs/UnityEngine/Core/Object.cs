@@ -10,16 +10,12 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
-
     public partial class Object
     {
         private static int _lastId;
         [NonSerialized] private readonly int _id = ++_lastId;
         [NonSerialized] internal bool _destroyed;
         [NonSerialized] private string _name = string.Empty;
-        [NonSerialized] public HideFlags hideFlags;
 
         public virtual string name
         {
@@ -145,8 +141,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStatic { get; set; }
-
         internal bool IsAsset => transform.root.gameObject._isAsset;
 
         public void SetActive(bool value)
@@ -203,9 +197,6 @@ namespace UnityEngine
                     return c;
             return null;
         }
-
-        public Component GetComponent(string type) =>
-            _components.FirstOrDefault(c => c.GetType().Name == type && !c._destroyed);
 
         public T[] GetComponents<T>() => _components.Where(c => c is T && !c._destroyed).Cast<T>().ToArray();
 
@@ -299,12 +290,10 @@ namespace UnityEngine
         public bool CompareTag(string t) => _gameObject.tag == t;
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public Component GetComponent(string type) => _gameObject.GetComponent(type);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => _gameObject.GetComponentsInParent<T>(includeInactive);
 
         public void SendMessage(string methodName, object value = null,
             SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
@@ -352,13 +341,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
 
         public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(Engine.InvokeLater(this, methodName, time));
-
-        public void CancelInvoke() => StopAllCoroutines();
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction
@@ -369,12 +351,6 @@ namespace UnityEngine
     {
         internal readonly float _seconds;
         public WaitForSeconds(float seconds) { _seconds = seconds; }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float _seconds;
-        public WaitForSecondsRealtime(float seconds) { _seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction

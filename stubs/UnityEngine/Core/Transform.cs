@@ -54,20 +54,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null)
-                return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Mathf.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -157,12 +143,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -173,11 +153,6 @@ namespace UnityEngine
             else
                 rotation = q * rotation;
         }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public Transform Find(string path)
         {
@@ -199,14 +174,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (t == p)
-                    return true;
-            return false;
-        }
     }
 
     public partial class RectTransform : Transform
@@ -226,14 +193,6 @@ namespace UnityEngine
             set => _pivot = value;
         }
 
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 
         public Rect rect => new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y);
     }
