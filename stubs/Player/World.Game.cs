@@ -9,14 +9,8 @@ public static partial class World
 {
     private static void GameScene()
     {
-        Fill(MainCamera().gameObject.AddComponent<CameraFollow>());
-        var floor = Floor();
-        Particles();
-        var root = new GameObject("Game");
-        root.AddComponent<ReplayManager>();
-        var game = root.AddComponent<Game>();
-        Set(game, "_floor", floor.transform);
-        var back = Make<ParallaxBackGenerator>("backGenerator", root.transform);
+        var game = RunScene<Game>("Game");
+        var back = Make<ParallaxBackGenerator>("backGenerator", game.transform);
         Set(game, "_backGenerator", Fill(back));
         back.gameObject.SetActive(false);
         Fill(game);

@@ -91,6 +91,18 @@ public static partial class World
     }
 
     private static SpriteRenderer Floor() => Make<SpriteRenderer>("floor");
+
+    /// <summary>A scene whose root script records or plays a run: the following camera, the floor, the particles,
+    /// and the root carrying the ReplayManager beside the script, so recorded paths start at the root.</summary>
+    private static T RunScene<T>(string rootName) where T : MonoBehaviour
+    {
+        Fill(MainCamera().gameObject.AddComponent<CameraFollow>());
+        var floor = Floor();
+        Particles();
+        var root = new GameObject(rootName);
+        root.AddComponent<ReplayManager>();
+        return Set(root.AddComponent<T>(), "_floor", floor.transform);
+    }
 }
 
 /// <summary>Blank art for the placeholders: a white sprite, a silent clip of some length.</summary>
