@@ -9,17 +9,21 @@ public static class ScreenshotAndBlur
 
     public static Texture2D GetScreenshot(Camera camera, int width, int height)
     {
-        // The renderer draws nothing here, so the camera's picture is its clear colour.
-        var pixels = new Color[width * height];
-        for (int i = 0; i < pixels.Length; i++)
-        {
-            pixels[i] = camera.backgroundColor;
-        }
+        var targetTexture = camera.targetTexture;
+        var activeTexture = RenderTexture.active;
+        var renderTexture = new RenderTexture(width, height, 24);
+        camera.targetTexture = renderTexture;
+        camera.Render();
+        RenderTexture.active = renderTexture;
 
-        pixels = Blur(pixels, width, height, 1, 0);
+        var texture = new Texture2D(width, height, TextureFormat.RGBA32, false);
+        texture.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+        camera.targetTexture = targetTexture;
+        RenderTexture.active = activeTexture;
+        Object.Destroy(renderTexture);
+
+        var pixels = Blur(texture.GetPixels(), width, height, 1, 0);
         pixels = Blur(pixels, width, height, 0, 1);
-
-        var texture = new Texture2D(width, height);
         texture.SetPixels(pixels);
         texture.Apply();
         return texture;

@@ -12,7 +12,8 @@ public static class Commands
 {
     public const string Help =
         "commands: click <object> | down <object> | up <object> | enter <object> | move <x> <y> | type <text> | " +
-        "wait <seconds> | screen | hit <object> <speed> [<other>] | break <object> | quit";
+        "wait <seconds> | screen | hit <object> <speed> [<other>] | touch <object> <other> [exit] | break <object> | " +
+        "slide <object> <value> | wheel <delta> | quit";
 
     /// <summary>Runs one command line and returns what it prints.</summary>
     public static string Run(string line)
@@ -56,8 +57,24 @@ public static class Commands
                 return Screen();
             case "hit":
                 var words = arg.Split(' ');
-                var other = words.Length > 2 ? Find(words[2]) : Object.FindObjectOfType<Ground>().gameObject;
+                var other = words.Length > 2 ? Find(words[2]) : Object.FindObjectOfType<Ground>()?.gameObject ??
+                    throw new ArgumentException("no ground: name the other object");
                 Host.Hit(Find(words[0]), other, Vector3.down * Number(words[1]));
+                Host.Step();
+                return string.Empty;
+            case "touch":
+                words = arg.Split(' ');
+                Host.Trigger(Find(words[0]), Find(words[1]), words.Length > 2 && words[2] == "exit" ? HostContact.Exit : HostContact.Enter);
+                Host.Step();
+                return string.Empty;
+            case "slide":
+                words = arg.Split(' ');
+                var slider = Find(words[0]).GetComponent<Slider>() ?? throw new ArgumentException("no slider " + words[0]);
+                slider.value = Number(words[1]);
+                Host.Step();
+                return string.Empty;
+            case "wheel":
+                Host.Wheel(Number(arg));
                 Host.Step();
                 return string.Empty;
             case "break":

@@ -25,6 +25,7 @@ public static class Program
                 Console.WriteLine(e.Message);
             }
         }
+        PlayerPrefs.Save(); // the engine writes the prefs when the game ends
         return 0;
     }
 }

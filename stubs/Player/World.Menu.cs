@@ -39,14 +39,7 @@ public static partial class World
 
         var levels = Make<LevelsScreen>("LevelsScreen", manager.transform);
         var levelPanel = Make<LevelSelectPanel>("levelSelectPanel", levels.transform);
-        // The price and lock image sit on the lock, so a bought level shows no price.
-        var levelElement = new GameObject("LevelElement", typeof(RectTransform)).AddComponent<LevelScrollElement>();
-        Set(levelElement, "_text", Child<Text>(levelElement, "text"));
-        var levelLock = Node("lock", levelElement.transform);
-        Set(levelElement, "_lock", levelLock);
-        Set(levelElement, "_lockImage", Child<Image>(levelLock.transform, "lockImage"));
-        Set(levelElement, "_buyPrice", Child<Text>(levelLock.transform, "buyPrice"));
-        Set(levelPanel, "_elementPrefab", Host.MarkAsset(Fill(levelElement)));
+        Set(levelPanel, "_elementPrefab", Tile<LevelScrollElement>("LevelElement"));
         var levelContent = Node("content", levelPanel.transform).AddComponent<RectTransform>();
         Set(levelPanel, "_content", levelContent);
         Set(levelPanel, "_comingSoon", Node("comingSoon", levelContent).AddComponent<RectTransform>());
@@ -58,12 +51,13 @@ public static partial class World
         var customContent = Node("content", customPanel.transform).AddComponent<RectTransform>();
         Set(customPanel, "_content", customContent);
         Set(customPanel, "_newCustomlevelButton", Child<Button>(customContent, "newCustomLevelButton"));
+        Set(customPanel, "_elementPrefab", Tile<CustomLevelScrollElement>("CustomLevelElement"));
         Set(custom, "_customeLevelSelectPanel", Fill(customPanel));
         Fill(custom);
 
         var replays = Make<ReplaysScreen>("ReplaysScreen", manager.transform);
         var replayPanel = Make<ReplaySelectPanel>("replaySelectPanel", replays.transform);
-        var replayElement = new GameObject("ReplayElement");
+        var replayElement = new GameObject("ReplayElement", typeof(RectTransform));
         replayElement.AddComponent<Button>();
         Set(replayPanel, "_elementPrefab", Host.MarkAsset(Fill(replayElement.AddComponent<ReplayScrollElement>())));
         Set(replays, "_replaySelectPanel", Fill(replayPanel));
@@ -87,5 +81,17 @@ public static partial class World
         Set(manager, "_screens", new BaseMenuScreen[] { main, levels, custom, replays, statistics, customization });
         Fill(manager);
         Get<Component>(manager, "_whiteBack").gameObject.SetActive(false);
+    }
+
+    /// <summary>A list tile prefab whose price and lock image sit on the lock, so a bought level shows no price.</summary>
+    private static T Tile<T>(string name) where T : ScrollElement
+    {
+        var tile = new GameObject(name, typeof(RectTransform)).AddComponent<T>();
+        Set(tile, "_text", Child<Text>(tile, "text"));
+        var tileLock = Node("lock", tile.transform);
+        Set(tile, "_lock", tileLock);
+        Set(tile, "_lockImage", Child<Image>(tileLock.transform, "lockImage"));
+        Set(tile, "_buyPrice", Child<Text>(tileLock.transform, "buyPrice"));
+        return Host.MarkAsset(Fill(tile));
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Unity Ads service (UnityEngine.Advertisements); the ad service is not rebuilt. IsReady answers
-// StandInReady (false) and Show reports StandInResult (Skipped); only a test's own call sets these two members.
+// Stand-in for the Unity Ads service (UnityEngine.Advertisements); the ad service is not rebuilt. An ad is at hand:
+// IsReady answers StandInReady (true), and Show reports StandInResult (Skipped, never Finished), so a user's watch
+// pays nothing; only a test's own call sets these two members.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,7 +19,7 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         /// <summary>For tests only: what IsReady answers.</summary>
-        public static bool StandInReady;
+        public static bool StandInReady = true;
         /// <summary>For tests only: the result Show reports.</summary>
         public static ShowResult StandInResult = ShowResult.Skipped;
 

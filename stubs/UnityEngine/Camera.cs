@@ -1,5 +1,6 @@
-// Stand-in for Unity's Camera: settings only, nothing is rendered. Screen/world conversions are those of an
-// orthographic camera over the fixed Screen (orthographicSize is half the screen height in world units).
+// Stand-in for Unity's Camera: settings only. The renderer is not rebuilt: Render clears the target texture to the
+// background colour and draws nothing. Screen/world conversions are those of an orthographic camera over the fixed
+// Screen (orthographicSize is half the screen height in world units).
 namespace UnityEngine
 {
     public partial class Component
@@ -13,6 +14,7 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        public RenderTexture targetTexture;
 
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -33,6 +35,13 @@ namespace UnityEngine
                 }
                 return first;
             }
+        }
+
+        /// <summary>Clears the target texture to the background colour; nothing is drawn.</summary>
+        public void Render()
+        {
+            if (targetTexture != null)
+                System.Array.Fill(targetTexture.Pixels, backgroundColor);
         }
 
         /// <summary>Screen pixels (z: distance in front of the camera) to a world point.</summary>

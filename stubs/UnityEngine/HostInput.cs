@@ -16,6 +16,9 @@ namespace UnityEngine
 
         public static void SetMousePosition(Vector2 position) => Input.mousePosition = position;
 
+        /// <summary>The mouse wheel turns by delta in the next frame (the frame's end clears it).</summary>
+        public static void Wheel(float delta) => Input.mouseScrollDelta = new Vector2(0f, delta);
+
         /// <summary>
         /// The pointer moves onto target (null: onto nothing). Exit goes to the objects it left and enter to the
         /// ones it entered, as in Unity; it stays over a UI object until it moves again. A world target leaves the

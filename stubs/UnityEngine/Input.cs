@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input and Screen: the mouse is set by the host (HostInput.cs); no wheel turns, no key is
+// Stand-in for Unity's Input and Screen: the mouse and its wheel are set by the host (HostInput.cs); no key is
 // held and there are no touches. The screen has a fixed size.
 using System;
 using System.Collections.Generic;

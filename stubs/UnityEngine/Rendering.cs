@@ -1,6 +1,7 @@
-// Stand-in for Unity's renderers and graphics assets (Renderer, SpriteRenderer, Material, Sprite, Texture2D):
-// they hold their state and nothing is drawn. Texture2D keeps its pixels (row 0 at the bottom, as in Unity) and
-// encodes/decodes PNG through the StbImageWriteSharp/StbImageSharp packages.
+// Stand-in for Unity's renderers and graphics assets (Renderer, SpriteRenderer, Material, Sprite, Texture2D,
+// RenderTexture): they hold their state and nothing is drawn. Texture2D keeps its pixels (row 0 at the bottom, as in
+// Unity), reads them from the active RenderTexture and encodes/decodes PNG through the StbImageWriteSharp/StbImageSharp
+// packages. A RenderTexture holds the pixels that Camera.Render clears it to.
 using System;
 using System.IO;
 
@@ -86,6 +87,20 @@ namespace UnityEngine
         public int height { get; protected set; }
     }
 
+    public class RenderTexture : Texture
+    {
+        internal readonly Color[] Pixels;
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            Pixels = new Color[width * height];
+        }
+
+        public static RenderTexture active { get; set; }
+    }
+
     public class Texture2D : Texture
     {
         private Color[] _pixels;
@@ -104,6 +119,19 @@ namespace UnityEngine
             if (colors.Length != _pixels.Length)
                 throw new ArgumentException("Texture2D.SetPixels: size of data does not match the texture size");
             Array.Copy(colors, _pixels, colors.Length);
+        }
+
+        public Color[] GetPixels() => (Color[])_pixels.Clone();
+
+        /// <summary>Copies the source rect of the active RenderTexture to (destX, destY) of this texture.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            var from = RenderTexture.active;
+            for (int y = 0; y < (int)source.height; y++)
+            {
+                for (int x = 0; x < (int)source.width; x++)
+                    _pixels[(destY + y) * width + destX + x] = from.Pixels[((int)source.y + y) * from.width + (int)source.x + x];
+            }
         }
 
         public void Apply()

@@ -1,8 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Jobs 5 and 6: the level editor's purchase, the custom levels screen and the editor itself. The editor's camera
@@ -127,6 +129,7 @@ public class EditorTests : GameTest
         ToCustomLevels();
         var tiles = Object.FindObjectsOfType<CustomLevelScrollElement>();
         Assert.Equal(new[] { "BOG", "HILL", "LAKE" }, tiles.Select(t => t.Text).OrderBy(t => t));
+        Assert.DoesNotContain("| 0", Screen); // an owned custom level shows no price
         var bog = tiles.Single(t => t.Name == "Bog");
         Assert.False(bog.Button.interactable);
         Assert.True(((GameObject)Wiring.Get(bog, "_invalid")).activeSelf);
@@ -185,7 +188,7 @@ public class EditorTests : GameTest
         Do("click SAW", "wait 0.1");
         var saw = Item("Saw(Clone)").GetComponent<LevelItem>();
         Assert.Contains("sliderText: SPEED: 5", Screen);
-        Object.FindObjectOfType<Slider>().value = -7.6f;
+        Do("slide slider -7.6");
         Assert.Equal(-7, saw.CurrentSpeed);
         Assert.Equal(840f, saw.GetComponentInChildren<Saw>().RotateSpeed);
         Assert.Contains("sliderText: SPEED: -7", Screen);
@@ -201,6 +204,9 @@ public class EditorTests : GameTest
         Assert.False(clone);
         Assert.DoesNotContain("[selectedButton]", Screen);
 
+        Do("enter scrollZone", "wheel 1");
+        Assert.True(Camera.main.orthographicSize < 14);
+        var background = (Color32)Camera.main.backgroundColor;
         Do("click levelEditorOptionsButton", "wait 1");
         Assert.Contains("levelName: Lvl", Screen);
         Do("click renameButton", "wait 1", "type Rock!", "click okButton", "wait 1");
@@ -220,6 +226,7 @@ public class EditorTests : GameTest
         Assert.Equal("ROCK", tile.Text);
         var preview = ((Image)Wiring.Get(tile, "_image")).sprite.texture;
         Assert.Equal((480, 360), (preview.width, preview.height));
+        Assert.Equal(background, (Color32)preview.GetPixels()[0]); // the camera's picture: its clear colour
     }
 
     [Fact]
@@ -230,15 +237,12 @@ public class EditorTests : GameTest
         ToCustomLevels();
         Do("click editButton", "wait 3", "click CRATE", "wait 0.1");
         var crate = Commands.Find("Crate(Clone)");
-        var saw = Commands.Find("Saw(Clone)");
-        Host.Trigger(crate, saw);
-        Do("wait 0.1", "click levelEditorOptionsButton", "wait 1");
+        Do("touch Crate(Clone) Saw(Clone)", "wait 0.1", "click levelEditorOptionsButton", "wait 1");
         Assert.Contains("[playButton] playButton (disabled)", Screen);
         Assert.True(crate.GetComponent<LevelItem>().IsIntersected);
 
         Do("click levelEditorOptionsButton", "wait 1");
-        Host.Trigger(crate, saw, HostContact.Exit);
-        Do("wait 0.1", "click levelEditorOptionsButton", "wait 1");
+        Do("touch Crate(Clone) Saw(Clone) exit", "wait 0.1", "click levelEditorOptionsButton", "wait 1");
         Assert.Contains("[playButton] playButton", Screen);
         Assert.DoesNotContain("(disabled)", Screen);
         Do("click renameButton", "wait 1", "click okButton", "wait 1");
@@ -255,5 +259,7 @@ public class EditorTests : GameTest
         Assert.Equal(900, App.UserData.GetLevelRecord("CustomMesa"));
         Assert.False(PlayerPrefs.HasKey("CustomHill Record"));
         Assert.NotNull(GameObject.Find("CustomMesa"));
+        // A level without ground: a typed contact names the other object.
+        Assert.Equal("no ground: name the other object", Assert.Throws<ArgumentException>(() => Do("hit head 20")).Message);
     }
 }

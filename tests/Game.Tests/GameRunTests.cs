@@ -326,7 +326,7 @@ public class GameRunTests : GameTest
     }
 
     [Fact]
-    public void FreeCoinsAreOfferedAfterFiveRunsAndPaidForAWatchedAd()
+    public void FreeCoinsAreOfferedAfterFiveRunsAndPaidOnlyForAFinishedAd()
     {
         try
         {
@@ -337,12 +337,9 @@ public class GameRunTests : GameTest
                 Launch();
                 Do("wait 8", "click restartButton", "wait 2");
             }
-            Assert.DoesNotContain("[freeCoinsButton]", Screen); // no ad ready
-            Advertisement.StandInReady = true;
-            Launch();
-            Do("click playButton", "wait 2"); // a reset
             Do("click freeCoinsButton", "wait 1", "click watchButton", "wait 3");
-            Assert.Equal(100, App.UserData.Coins.Value); // skipped ad
+            Assert.Contains("Advertisement.Show rewardedVideo: Skipped", Host.Log);
+            Assert.Equal(100, App.UserData.Coins.Value); // a user's watch is never finished
             Advertisement.StandInResult = ShowResult.Finished;
             Do("click watchButton", "wait 3");
             Assert.Equal(100 + 250, App.UserData.Coins.Value);
@@ -352,7 +349,6 @@ public class GameRunTests : GameTest
         }
         finally
         {
-            Advertisement.StandInReady = false;
             Advertisement.StandInResult = ShowResult.Skipped;
         }
     }
@@ -363,7 +359,6 @@ public class GameRunTests : GameTest
         try
         {
             Level1();
-            Advertisement.StandInReady = true;
             int Shows() => Host.Log.Count(l => l.StartsWith("Advertisement.Show video"));
             for (var i = 0; i < 16; i++)
             {
@@ -379,7 +374,7 @@ public class GameRunTests : GameTest
         }
         finally
         {
-            Advertisement.StandInReady = false;
+            Advertisement.StandInReady = true;
         }
     }
 }

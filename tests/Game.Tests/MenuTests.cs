@@ -259,8 +259,9 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void TheStartReadsTypedCommandsAndEndsWhenTheGameQuitsThroughTheExitDialog()
+    public void TheStartReadsTypedCommandsAndEndsWhenTheGameQuitsThroughTheExitDialogWritingThePrefs()
     {
+        PlayerPrefs.SetString("Unsaved", "kept");
         var input = new StringReader("wait 4\nclick exitButton\nwait 1\nscreen\nclick okButton\nscreen\n");
         var output = new StringWriter();
         var (stdin, stdout) = (Console.In, Console.Out);
@@ -281,5 +282,7 @@ public class MenuTests : GameTest
         Assert.StartsWith("scene First\n", output.ToString());
         Assert.Contains("text: Do you really want to exit?", output.ToString());
         Assert.Equal("screen", input.ReadLine()); // nothing is read after the quit
+        Host.DataPath = Data; // the prefs are read again from the data folder's file
+        Assert.Equal("kept", PlayerPrefs.GetString("Unsaved")); // written when the game ended
     }
 }

@@ -95,7 +95,9 @@ public class ReplayTests : GameTest
 
         App.ReplaysData.Clear();
         StartToMenu();
+        Host.Log.Clear();
         Do("click replaysButton", "wait 1");
+        Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception: "));
         Assert.Contains("[ReplayElement(Clone)] First run | " + Sl.GetValue("Level") + ": " + Sl.GetValue("Level1") +
                         "\n" + Sl.GetValue("Score") + ": " + score, Screen);
 
