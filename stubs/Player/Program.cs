@@ -24,6 +24,10 @@ public static class Program
             {
                 Console.WriteLine(e.Message);
             }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine(Commands.Help); // a word or a number is missing: said as an unknown command is
+            }
         }
         PlayerPrefs.Save(); // the engine writes the prefs when the game ends
         return 0;
