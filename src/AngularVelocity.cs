@@ -18,7 +18,7 @@ public class AngularVelocity : MonoBehaviour
 
     private void Awake()
     {
-        _rigidbody = rigidbody;
+        _rigidbody = GetComponent<Rigidbody>();
     }
 
     private void FixedUpdate()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -128,6 +129,33 @@ public static class BackupManager
 
     private static void Check()
     {
-        if (_formatter == null) _formatter = new BinaryFormatter();
+        if (_formatter == null) _formatter = new BinaryFormatter { Binder = new BackupBinder() };
+    }
+
+    /// <summary>
+    /// The backup lies outside the game's own folder, so a loaded file may name only the types a
+    /// backup holds: the game's own, the collections they use, primitives, strings and dates.
+    /// </summary>
+    private sealed class BackupBinder : SerializationBinder
+    {
+        private static readonly string[] Collections =
+            { "Dictionary`2", "KeyValuePair`2", "List`1", "GenericEqualityComparer`1", "EnumEqualityComparer`1" };
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            var type = Type.GetType(typeName + ", " + assemblyName, true);
+            if (!IsAllowed(type))
+                throw new SerializationException("A backup holds no " + type);
+            return type;
+        }
+
+        private static bool IsAllowed(Type type)
+        {
+            if (type.IsArray)
+                return IsAllowed(type.GetElementType());
+            if (type.IsGenericType)
+                return type.Namespace == "System.Collections.Generic" && Collections.Contains(type.Name) && type.GetGenericArguments().All(IsAllowed);
+            return type.Assembly == typeof(Backup).Assembly || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime);
+        }
     }
 }

@@ -29,7 +29,7 @@ public class Bomb : MonoBehaviour
 	private void Explode()
 	{
 		_exploded = true;
-		collider.enabled = false;
+		GetComponent<Collider>().enabled = false;
 
 		foreach (var body in FindObjectsOfType<Rigidbody>())
 		{

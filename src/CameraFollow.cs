@@ -27,7 +27,7 @@ public class CameraFollow : MonoBehaviour
 	private void Awake()
 	{
 		_transform = transform;
-		Camera = camera;
+		Camera = GetComponent<Camera>();
 		
 		// The starting orthographic size is the base for zoom and for vignette scaling.
 		_originOrtho = OrthoSize;

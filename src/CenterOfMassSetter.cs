@@ -14,7 +14,7 @@ public class CenterOfMassSetter : MonoBehaviour
 			return;
 		
 		_center.parent = transform;
-		rigidbody.centerOfMass = _center.transform.localPosition;
+		GetComponent<Rigidbody>().centerOfMass = _center.transform.localPosition;
 	}
 	
 	private void OnDrawGizmos()

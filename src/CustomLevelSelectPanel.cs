@@ -56,7 +56,7 @@ public class CustomLevelSelectPanel : MonoBehaviour, IClickPerformable
                     }
                     // After an empty or taken name, a notice is shown and closing it reopens the
                     // name dialog, so the loop ends only on cancel or a valid name.
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(CustomLevelsManager.CorrectName(text)))
                     {
                         MessageBox.Show(
                             Sl.GetValue("LevelEmptyDialog"),

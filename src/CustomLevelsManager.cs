@@ -13,10 +13,12 @@ public static class CustomLevelsManager
         Check();
         try
         {
-            using (var fs = File.Create(GetPath(name, "lvl")))
+            // Written aside first, so a failed write leaves the saved level as it was.
+            using (var fs = File.Create(GetPath(name, "tmp")))
             {
                 _formatter.Serialize(fs, level);
             }
+            File.Move(GetPath(name, "tmp"), GetPath(name, "lvl"), true);
             Debug.Log($"SAVE LEVEL {name}");
             return true;
         }

@@ -63,6 +63,7 @@ public class FreeCoinsWindow : MonoBehaviour
 
         IsVisible = true;
         gameObject.SetActive(true);
+        _watchButton.interactable = _cancelButton.interactable = true;
 
         transform.localScale = Vector3.zero;
         Go.to(transform, _showTime, new GoTweenConfig()
@@ -107,8 +108,7 @@ public class FreeCoinsWindow : MonoBehaviour
 
     private IEnumerator GenerateCoins()
     {
-        // Both buttons stay disabled for the rest of the window's life once a reward is paid;
-        // nothing here turns them back on.
+        // Both buttons stay disabled while the reward is paid; the next Show turns them back on.
         _watchButton.interactable = _cancelButton.interactable = false;
 
         yield return new WaitForSeconds(0.5f);

@@ -129,6 +129,7 @@ public class Game : MonoBehaviour
     private bool _completed;
     private AudioSource _audio;
     private bool _isManualModeOpened;
+    private Color _tipColor;
 
     public event Action StartDismount;
 
@@ -196,7 +197,7 @@ public class Game : MonoBehaviour
     private void ShowTip()
     {
         _tipText.gameObject.SetActive(true);
-        Color tipColor = _tipText.color;
+        Color tipColor = _tipColor;
         _tipText.color = new Color(tipColor.r, tipColor.g, tipColor.b, 0);
         // Starts after Loading.FadeTime and ignores the time scale, so it still runs while paused.
         Go.to(_tipText, 0.5f, new GoTweenConfig().colorProp("color", tipColor)
@@ -209,7 +210,7 @@ public class Game : MonoBehaviour
     {
         // Stop any fade-in first so the two tweens don't fight over the alpha.
         Go.killAllTweensWithTarget(_tipText);
-        Color baseColor = _tipText.color;
+        Color baseColor = _tipColor;
         Color hiddenColor = new Color(_tipText.color.r, _tipText.color.g, _tipText.color.b, 0);
         Go.to(_tipText, 0.25f, new GoTweenConfig().colorProp("color", hiddenColor)
             .setEaseType(GoEaseType.Linear)
@@ -227,6 +228,7 @@ public class Game : MonoBehaviour
 		Instanse = this;
 
         _audio = GetComponent<AudioSource>();
+        _tipColor = _tipText.color;
         App.Init();
 
         UnityEngine.Random.seed = DateTime.Now.Millisecond;
@@ -280,10 +282,10 @@ public class Game : MonoBehaviour
         Color backColor = App.BackGroundColors[App.UserData.BackGroundColor.Value];
         _white.color = new Color(backColor.r, backColor.g, backColor.b, _white.color.a);
 
-        if (_propNames == null)
+        if (_propNames == null || _propNames.Length != Level.PropPlaceholders.Length)
         {
-            // Sized from the level's placeholder count on the first load only. Later loads reuse
-            // the static array.
+            // Sized from the level's placeholder count. Later loads of a level with as many
+            // placeholders reuse the static array.
             _propNames = new string[Level.PropPlaceholders.Length];
         }
 		if (_props == null)
@@ -663,11 +665,11 @@ public class Game : MonoBehaviour
         Doll.MoveEnd -= DollOnMoveEnd;
         Doll.BreakHolders -= DollOnBreakHolders;
 
-	    // Adds whole seconds since the last save. The fraction is dropped and carried into
-	    // _lastTime.
-	    App.UserData.PlayedTime.Add((int)(Time.realtimeSinceStartup - _lastTime));
+	    // Adds whole seconds since the last save. The fraction is carried in _lastTime.
+	    int seconds = (int)(Time.realtimeSinceStartup - _lastTime);
+	    App.UserData.PlayedTime.Add(seconds);
 	    App.UserData.PlayedTime.Save();
-	    _lastTime = Time.realtimeSinceStartup;
+	    _lastTime += seconds;
     }
 
     private void PrevPose()

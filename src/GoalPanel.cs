@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class GoalPanel : MonoBehaviour
 {
     private GoTweenChain _chain;
+    private Vector3 _position;
     [SerializeField] private Text _text;
     [SerializeField] private Text _rewardText;
 
@@ -22,6 +23,15 @@ public class GoalPanel : MonoBehaviour
     {
         if (goal == null)
             return;
+
+        // A previous chain is stopped and the panel put back where that call found it, so each
+        // call drops in to the same place.
+        if (_chain != null)
+        {
+            _chain.destroy();
+            transform.position = _position;
+        }
+        _position = transform.position;
 
         // Kept hidden during the initial delay; the show tween's iteration start turns it back on.
         gameObject.SetActive(false);
@@ -44,8 +54,6 @@ public class GoalPanel : MonoBehaviour
             .setEaseType(GoEaseType.BackIn)
         );
 
-        // A second call replaces the reference without destroying the earlier chain, which keeps
-        // running.
         _chain = new GoTweenChain();
         _chain.appendDelay(delay).append(showTween).appendDelay(time).append(hideTween);
         _chain.setOnCompleteHandler(tween => gameObject.SetActive(false));

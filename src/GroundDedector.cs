@@ -40,7 +40,7 @@ public class GroundDedector : MonoBehaviour
 
     protected virtual void Awake()
     {
-        Rigidbody = rigidbody;
+        Rigidbody = GetComponent<Rigidbody>();
 
         var joint = GetComponent<Joint>();
         if (joint == null || joint.connectedBody == null)
@@ -63,13 +63,17 @@ public class GroundDedector : MonoBehaviour
             return;
 
         _touchGround = collision.gameObject.GetComponent<Ground>() != null;
-        _collided = collision.gameObject.GetComponent<GroundDedector>();
+        // A contact without a detector keeps the touched detector.
+        var collided = collision.gameObject.GetComponent<GroundDedector>();
+        if (collided != null)
+            _collided = collided;
     }
 
     protected virtual void OnCollisionExit(Collision collision)
     {
-        // Any exit clears the touched detector, even when another contact is still going.
-        _collided = null;
+        // Only the touched detector's own exit clears it.
+        if (collision.gameObject.GetComponent<GroundDedector>() == _collided)
+            _collided = null;
         if (!_touchGround)
             return;
 

@@ -275,22 +275,21 @@ public class LevelEditor : MonoBehaviour
 		// succeeds.
 		App.CustomLevels.Remove(App.CustomLevel);
 		
-		// On overwrite or rename, the old file is deleted and its record is moved from
-		// "Custom"+old name to "Custom"+new name.
-		if (CustomLevelsManager.CheckLevelExist(App.CustomLevel.Name))
-		{
-			CustomLevelsManager.DeleteLevel(App.CustomLevel.Name);
-			
-			var oldRecordValue = App.UserData.GetLevelRecord("Custom" + App.CustomLevel.Name);
-			App.UserData.RemoveLevelRecord("Custom" + App.CustomLevel.Name);
-			App.UserData.SetAndSaveLevelRecord("Custom" + _levelEditorOptionsPanel.LevelName, oldRecordValue);
-		}
-		
-		// Must run after the delete and record move, since those still use the old Name.
+		var oldName = App.CustomLevel.Name;
 		App.CustomLevel.Update(_levelEditorOptionsPanel.LevelName, GetScreenshot());
 
 		if (CustomLevelsManager.SaveLevel(App.CustomLevel))
 		{
+			// On rename, once the level is saved under its new name, the old file is deleted and
+			// its record is moved from "Custom"+old name to "Custom"+new name.
+			if (oldName != App.CustomLevel.Name && CustomLevelsManager.CheckLevelExist(oldName))
+			{
+				CustomLevelsManager.DeleteLevel(oldName);
+
+				var oldRecordValue = App.UserData.GetLevelRecord("Custom" + oldName);
+				App.UserData.RemoveLevelRecord("Custom" + oldName);
+				App.UserData.SetAndSaveLevelRecord("Custom" + _levelEditorOptionsPanel.LevelName, oldRecordValue);
+			}
 			App.CustomLevels.Add(App.CustomLevel);
 		}
 		else

@@ -103,7 +103,7 @@ public class LevelEditorOptionsPanel : MonoBehaviour
                         return;
 
                     // Empty names show a notice, then reopen the rename dialog.
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(CustomLevelsManager.CorrectName(text)))
                     {
                         MessageBox.Show(Sl.GetValue("LevelEmptyDialog"), new MessageBoxConfig()
                             .SetOnHideEndAction((b, s) => RenameDialog()));

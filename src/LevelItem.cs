@@ -55,9 +55,8 @@ public class LevelItem : MonoBehaviour
         if (_canClick && Vector2.Distance(Input.mousePosition, _startMousePosition) > 10)
             _canClick = false;
 
-        // Destroyed colliders become null and are dropped; only one is removed per frame.
-        if (_collidersEnter.Contains(null))
-            _collidersEnter.Remove(null);
+        // Destroyed colliders equal null and are dropped, since no trigger exit comes for them.
+        _collidersEnter.RemoveAll(c => c == null);
 
         IsIntersected = _collidersEnter.Count > 0;
     }

@@ -112,7 +112,8 @@ public class MenuScreensManager : MonoBehaviour
 		Go.killAllTweensWithTarget(_whiteBack);
 		Go.killAllTweensWithTarget(_backButton.transform);
 
-		if (screen.IsShowBackground && !_whiteBack.gameObject.activeSelf)
+		// A background still fading out from a quick switch is faded back in.
+		if (screen.IsShowBackground)
 		{
 			_whiteBack.gameObject.SetActive(true);
 			Go.to(_whiteBack, _showTime,

@@ -45,6 +45,7 @@ public class MusicManager : MonoBehaviour
 			if (_music.pitch != 1.0f)
 			{
 				_music.pitch = 1.0f;
+				_music.volume = _baseMusicVolume * _musicVolume;
 			}
 		}
 		else if (_music.pitch != Time.timeScale)
@@ -162,9 +163,10 @@ public class MusicManager : MonoBehaviour
 	/// </summary>
 	public static void PauseMusic()
 	{
-		// The flags stay as they are, so Update sees the music not playing and restarts it on the
-		// next frame.
+		// Both flags are cleared so Update does not start the music again.
 		_instance._music.Pause();
+		IsMusicPlaying = false;
+		IsMenuMusicPlaying = false;
 	}
 	
 	/// <summary>

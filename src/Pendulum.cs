@@ -22,7 +22,7 @@ public class Pendulum : MonoBehaviour
 		{
 			return;
 		}
-		_rigidbody	= rigidbody;
+		_rigidbody	= GetComponent<Rigidbody>();
 		Angle		= _angle;
 		// The tween swings from +_angle to -_angle, so the body starts at the positive extreme;
 		// e.g. 45 gives a 90 degree swing lasting _time each way.

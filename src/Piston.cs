@@ -19,7 +19,7 @@ public class Piston : Ground
 
 	void Start ()
 	{
-		_rigidbody	= rigidbody;
+		_rigidbody	= GetComponent<Rigidbody>();
 		_startPosition	= _rigidbody.position;
 		if (_splitMovement)
 		{

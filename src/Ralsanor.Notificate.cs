@@ -74,16 +74,20 @@ public static class VGNotificate
 					// при ошибке isDone тоже будет true
 					if (www.isDone) 
 					{
-						// isDone is also true after a failed request, so the parse and the cache
-						// write happen on errors too.
-						Notifications = Parse(www.text);
+						// isDone is also true after a failed request: then the cached text is read,
+						// and the cache and the last-load time are kept.
+						bool loaded = String.IsNullOrEmpty(www.error);
+						Notifications = Parse(loaded ? www.text : PlayerPrefs.GetString(typeof(VGNotification).Name + ": Loaded Cache"));
 						
 						// кешируем
-						PlayerPrefs.SetString(typeof(VGNotification).Name + ": Loaded Cache", www.text);
-						// The last-load time is saved only when the request finished before the
-						// timeout; a timed-out request leaves IsLoading false and calls no
-						// callback.
-						PlayerPrefs.SetString(typeof(VGNotification).Name + ": Last Load", DateTime.Now.ToString());
+						if (loaded)
+						{
+							PlayerPrefs.SetString(typeof(VGNotification).Name + ": Loaded Cache", www.text);
+							// The last-load time is saved only when the request succeeded before the
+							// timeout; a timed-out request leaves IsLoading false and calls no
+							// callback.
+							PlayerPrefs.SetString(typeof(VGNotification).Name + ": Last Load", DateTime.Now.ToString());
+						}
 						
 						// колбек
 						if (onLoadedAction != null)

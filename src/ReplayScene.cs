@@ -270,6 +270,12 @@ public class ReplayScene : MonoBehaviour
         App.TweenFromRight(_scoreText.transform, true);
         App.TweenFromLeft(_saveButton.transform, true);
         
+        // With no replay set Awake built no doll, and the scene stays empty.
+        if (_doll == null)
+        {
+            yield break;
+        }
+
         // The SpeedIndex setter uses _doll and the speed buttons, so it has to run after they are
         // set up.
         SpeedIndex = _defaultSpeedIndex;
@@ -390,7 +396,7 @@ public class ReplayScene : MonoBehaviour
 
                     // An empty or already used name shows a message and then reopens this dialog.
                     // The loop ends only on cancel or a successful save.
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(ReplayManager.CorrectName(text)))
                     {
                         MessageBox.Show(Sl.GetValue("ReplayEmptyDialog"), new MessageBoxConfig().
                             SetOnHideEndAction(delegate { SaveDialog(); }));

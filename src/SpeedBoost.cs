@@ -17,6 +17,6 @@ public class SpeedBoost : MonoBehaviour
 		}
 		// Heavier parts get more force, e.g. mass 2 gives 1000 + 4000 = 5000 along the local x
 		// axis.
-		part.Rigidbody.AddForce(transform.TransformPoint(_force + part.rigidbody.mass * 2000f, 0, 0));
+		part.Rigidbody.AddForce(transform.TransformDirection(_force + part.Rigidbody.mass * 2000f, 0, 0));
 	}
 }

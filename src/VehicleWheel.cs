@@ -59,7 +59,7 @@ public class VehicleWheel : VehiclePart
 	{
 		base.Awake();
 
-		_rigidbody = rigidbody;
+		_rigidbody = GetComponent<Rigidbody>();
 		_sphereCollider = GetComponent<SphereCollider>();
 
 		HingeJoint = GetComponent<HingeJoint>();
@@ -109,7 +109,8 @@ public class VehicleWheel : VehiclePart
 
 		var grip = Grip;
 
-		if (grip > 0.95f)
+		// A wheel at rest has no grip value (0/0) and throws no dust.
+		if (grip > 0.95f || float.IsNaN(grip))
 		{
 			return;
 		}

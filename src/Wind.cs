@@ -13,7 +13,7 @@ public class Wind : MonoBehaviour
 
 	void Awake ()
 	{
-		_collider	= collider;
+		_collider	= GetComponent<Collider>();
 	}
 
 	void OnTriggerEnter (Collider other)
@@ -39,6 +39,6 @@ public class Wind : MonoBehaviour
 		}
 		// Force adds jitter of up to _random times its strength and fades linearly to zero at one
 		// collider height from the centre.
-		other.attachedRigidbody.AddForce((transform.TransformPoint(_force) + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f)) * _force.magnitude * _random) * Mathf.Lerp(1f, 0f, Vector2.Distance(transform.position, other.transform.position) / _collider.bounds.size.y));
+		other.attachedRigidbody.AddForce((transform.TransformDirection(_force) + new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f)) * _force.magnitude * _random) * Mathf.Lerp(1f, 0f, Vector2.Distance(transform.position, other.transform.position) / _collider.bounds.size.y));
 	}
 }

@@ -22,7 +22,7 @@ namespace ReplaySystem
             {
                 if (_animation == null)
                 {
-                    _animation = animation;
+                    _animation = GetComponent<Animation>();
                     _animation.playAutomatically = false;
                 }
                 return _animation;

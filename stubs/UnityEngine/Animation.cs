@@ -7,11 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public partial class Component
-    {
-        public Animation animation => GetComponent<Animation>();
-    }
-
     public struct Keyframe
     {
         public float time;

@@ -3,11 +3,6 @@
 // Screen (orthographicSize is half the screen height in world units).
 namespace UnityEngine
 {
-    public partial class Component
-    {
-        public Camera camera => GetComponent<Camera>();
-    }
-
     public class Camera : Behaviour
     {
         public bool orthographic = true;

@@ -22,12 +22,6 @@ namespace UnityEngine
         Interpolate
     }
 
-    public partial class Component
-    {
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
-        public Collider collider => GetComponent<Collider>();
-    }
-
     public class Rigidbody : Component
     {
         public bool isKinematic;

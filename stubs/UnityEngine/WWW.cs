@@ -1,5 +1,5 @@
 // Stand-in for Unity's WWW: a real HTTP GET run in the background. isDone turns true when it ends, also on
-// failure (then text is "").
+// failure (then text is "" and error says why).
 using System;
 using System.Net.Http;
 using System.Text;
@@ -17,6 +17,7 @@ namespace UnityEngine
         private volatile bool _done;
         private byte[] _bytes = new byte[0];
         private string _text = "";
+        private string _error;
 
         public WWW(string url)
         {
@@ -31,8 +32,9 @@ namespace UnityEngine
                         _text = Encoding.UTF8.GetString(_bytes);
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    _error = e.Message;
                 }
                 finally
                 {
@@ -43,6 +45,7 @@ namespace UnityEngine
 
         public bool isDone => _done;
         public string text => _done ? _text : "";
+        public string error => _done ? _error : null;
 
         public void Dispose()
         {

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -49,6 +50,17 @@ public class BackupTests : GameTest
         Assert.Equal("Menu", Host.ActiveScene);
         Assert.DoesNotContain("[editorButton] editorButton (disabled)", Screen);
         Assert.Equal("Hill", Assert.Single(App.CustomLevels).Name);
+
+        // A backup file naming a type that no backup holds is refused before anything is taken from it.
+        var other = new Backup(7, 0, 0, 0);
+        var replay = new ReplaySystem.Models.Replay(null);
+        replay.Events.Add(new ReplaySystem.Models.ReplayEvent(0, "head", "Play", new Version(1, 0)));
+        other.Replays.Add("Other", replay);
+        using (var file = File.Create(Directory.GetFiles(Path.Combine(Data, "../../../.."), "*.bak")[0]))
+            new BinaryFormatter().Serialize(file, other);
+        Do("click optionsButton", "wait 1", "click backupButton", "wait 1", "click cancelButton", "wait 1", "click okButton", "wait 1");
+        Assert.Equal(500, App.UserData.Coins.Value);
+        Assert.Contains(Host.Log, l => l.Contains("A backup holds no System.Version"));
     }
 
     private const string Notices =
@@ -124,5 +136,25 @@ public class BackupTests : GameTest
         Assert.False(MessageBox.IsShowing);
         Assert.Equal(150, App.UserData.Coins.Value);
         Assert.Single(Host.Log, l => l.StartsWith("OpenURL"));
+
+        // A day later the download fails: the cached notices show, and the cache and its time are kept.
+        var lastLoad = DateTime.Now.AddDays(-2).ToString();
+        PlayerPrefs.SetString("VGNotification: Last Load", lastLoad);
+        PlayerPrefs.DeleteKey("VGNotification site");
+        server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+        server.Stop();
+        try
+        {
+            FirstMenuVisit("Menu");
+        }
+        finally
+        {
+            HttpClient.DefaultProxy = proxy;
+        }
+        Assert.Contains("Visit our site", Screen);
+        Assert.Equal(Notices, PlayerPrefs.GetString("VGNotification: Loaded Cache"));
+        Assert.Equal(lastLoad, PlayerPrefs.GetString("VGNotification: Last Load"));
     }
 }

@@ -234,6 +234,17 @@ public class EditorTests : GameTest
     {
         SavedLevel("Hill");
         App.UserData.SetAndSaveLevelRecord("CustomHill", 900);
+        // A save under a new name that fails keeps the level's file and record under the old name.
+        ToCustomLevels();
+        Do("click editButton", "wait 3", "click levelEditorOptionsButton", "wait 1", "click renameButton", "wait 1", "type Mesa", "click okButton", "wait 1");
+        var full = Directory.CreateDirectory(Path.Combine(Levels, "Mesa.lvl"));
+        Do("click exitButton", "wait 1", "click okButton", "wait 4");
+        Assert.True(File.Exists(Path.Combine(Levels, "Hill.lvl")));
+        Assert.Equal(900, App.UserData.GetLevelRecord("CustomHill"));
+        Assert.Contains("Not enough memory to save.", Screen);
+        Do("click okButton", "wait 1");
+        full.Delete();
+
         ToCustomLevels();
         Do("click editButton", "wait 3", "click CRATE", "wait 0.1");
         var crate = Commands.Find("Crate(Clone)");
@@ -245,7 +256,11 @@ public class EditorTests : GameTest
         Do("touch Crate(Clone) Saw(Clone) exit", "wait 0.1", "click levelEditorOptionsButton", "wait 1");
         Assert.Contains("[playButton] playButton", Screen);
         Assert.DoesNotContain("(disabled)", Screen);
-        Do("click renameButton", "wait 1", "click okButton", "wait 1");
+        // A deleted item sends no exit: the overlap ends with it.
+        Do("click levelEditorOptionsButton", "wait 1", "touch Crate(Clone) Saw(Clone)", "enter scrollZone", "click Saw(Clone)", "wait 0.1",
+            "click deleteButton", "wait 0.1");
+        Assert.False(crate.GetComponent<LevelItem>().IsIntersected);
+        Do("click levelEditorOptionsButton", "wait 1", "click renameButton", "wait 1", "click okButton", "wait 1");
         Assert.Contains("The level name can't be empty.", Screen);
         Do("click okButton", "wait 1", "type Hill", "click okButton", "wait 1");
         Assert.Contains("A level named \"Hill\" already exists.", Screen);

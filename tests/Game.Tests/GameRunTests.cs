@@ -168,6 +168,11 @@ public class GameRunTests : GameTest
         Do("click pauseButton", "wait 0.5", "click Editor", "wait 2");
         Assert.Equal("LevelEditor", Host.ActiveScene);
         Assert.Equal(1, Stat(StatisticsName.StartsCount)); // the launch on the custom level is not counted
+
+        // From the editor through the menu to a level with prop places the custom level lacked.
+        Do("click levelEditorOptionsButton", "wait 1", "click exitButton", "wait 1", "click okButton", "wait 4",
+            "click playButton", "wait 1", "click LEVEL1", "wait 3", "click propsButton", "wait 1", "click placeholder1", "wait 1", "click Crate", "wait 1");
+        Assert.NotNull(GameObject.Find("prop1"));
     }
 
     [Fact]
@@ -341,8 +346,11 @@ public class GameRunTests : GameTest
             Assert.Contains("Advertisement.Show rewardedVideo: Skipped", Host.Log);
             Assert.Equal(100, App.UserData.Coins.Value); // a user's watch is never finished
             Advertisement.StandInResult = ShowResult.Finished;
-            Do("click watchButton", "wait 3");
+            Do("click watchButton", "wait 2.8");
             Assert.Equal(100 + 250, App.UserData.Coins.Value);
+            Assert.DoesNotContain("[watchButton]", Screen);
+            // Opened again while its button slides away, the window can still be closed.
+            Do("click freeCoinsButton", "wait 1", "click cancelButton", "wait 1");
             Assert.DoesNotContain("[watchButton]", Screen);
             Level1();
             Assert.DoesNotContain("[freeCoinsButton]", Screen);

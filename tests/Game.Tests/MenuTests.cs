@@ -65,6 +65,10 @@ public class MenuTests : GameTest
         Do("click backButton", "wait 1");
         Assert.True(Shown<MainScreen>());
         Assert.False(Shown<LevelsScreen>());
+        // Back in while the background still fades out: it fades in again.
+        Do("click playButton", "wait 1", "click backButton", "wait 0.1", "click playButton", "wait 1");
+        Assert.Equal(0.8f, ((SpriteRenderer)Wiring.Get(MenuScreensManager.Instanse, "_whiteBack")).color.a, 2);
+        Do("click backButton", "wait 1");
 
         Assert.DoesNotContain("[soundButton]", Screen);
         Do("click optionsButton", "click optionsButton", "wait 1"); // a click while it opens is ignored

@@ -136,6 +136,10 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+
+        public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             var inParent = _parent == null ? p : _parent.InverseTransformPoint(p);
