@@ -1050,11 +1050,12 @@ public class Game : MonoBehaviour
 			App.TweenToLeft(_ejectButton.transform);
 
 		App.Replay = _replayManager.StopRecord();
-	    var dismountData = new DismountData(Doll.Name, Level.Name, _poseIndex, _vehicleName, _propNames, _scorePanel.Score);
+	    // Copies of the choices and spawn ids, which later runs change in place.
+	    var dismountData = new DismountData(Doll.Name, Level.Name, _poseIndex, _vehicleName, (string[])_propNames.Clone(), _scorePanel.Score);
 	    // Spawn ids are stored only when the level has spawners, so the replay can repeat the same
 	    // spawns.
 	    if (Level.Spawners.Length > 0)
-            dismountData.SpawnedIds = global::Level.SpawnIds;
+            dismountData.SpawnedIds = new List<int[]>(global::Level.SpawnIds);
 	    App.ReplayData = dismountData;
 
 		if (_isManualMode)

@@ -83,6 +83,9 @@ public class ReplayTests : GameTest
         Do("click exitButton", "wait 2");
         Assert.Equal("Game", Host.ActiveScene);
         Assert.Null(App.Replay);
+        // A prop placed for the next run is not in the saved run.
+        Do("click propsButton", "wait 1", "click placeholder1", "wait 1", "click Crate", "wait 1");
+        Assert.Null(App.ReplaysData["Long fall"].PropNames[1]);
     }
 
     [Fact]
