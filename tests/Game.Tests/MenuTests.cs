@@ -216,6 +216,22 @@ public class MenuTests : GameTest
         Do("wait 4");
         Assert.NotEqual(second, Music.clip.name);
         Assert.True(MusicManager.IsMusicPlaying);
+
+        // Music slowed with the time scale is at full volume again once it no longer follows it.
+        var volume = Music.volume;
+        MusicManager.IsTimeScaleDepended = true;
+        Time.timeScale = 0.2f;
+        Do("wait 0.1");
+        Assert.Equal(volume * 0.2f, Music.volume, 3);
+        MusicManager.IsTimeScaleDepended = false;
+        Do("wait 0.1");
+        Assert.Equal(volume, Music.volume, 3);
+        Time.timeScale = 1f;
+
+        // Paused music stays paused.
+        MusicManager.PauseMusic();
+        Do("wait 4.1");
+        Assert.False(Music.isPlaying);
     }
 
     [Fact]
