@@ -12,7 +12,7 @@ using SimpleLocalization.Models;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 12 and 13: the backup dialogs of the options panel, and the announcements of the first menu visit.</summary>
+/// <summary>The backup dialogs of the options panel, and the announcements of the first menu visit.</summary>
 public class BackupTests : GameTest
 {
     [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs 5 and 6: the level editor's purchase, the custom levels screen and the editor itself. The editor's camera
+/// The level editor's purchase, the custom levels screen and the editor itself. The editor's camera
 /// starts where a new level puts it, (-2, -3) with orthographic size 14, so 360 screen pixels are 14 world units
 /// and the screen's centre (640, 360) is (-2, -3).
 /// </summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
 
-/// <summary>Jobs 7-9: the setup before a launch, the run behind the launch's quit check, free coins and the
+/// <summary>The setup before a launch, the run behind the launch's quit check, free coins and the
 /// loading screen's ad turn; then the rules of a run.</summary>
 public class GameRunTests : GameTest
 {

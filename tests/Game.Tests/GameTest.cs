@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the job tests: the game runs on the engine stand-in with the start's scenes, in a temporary data
+/// Base of the tests: the game runs on the engine stand-in with the start's scenes, in a temporary data
 /// folder four levels deep (BackupManager writes four levels up), and is driven by the start's typed commands.
 /// The game's static state lives for the process, so each test starts again from the splash with no saved files.
 /// </summary>

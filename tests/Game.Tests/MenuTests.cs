@@ -10,7 +10,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Jobs 1-4 and 14: the start, the menu screens and options, statistics and customization, the levels screen,
+/// The start, the menu screens and options, statistics and customization, the levels screen,
 /// the exit dialog, links and music; then the rules they rest on (texts, saved values, the goal list, buying,
 /// the secret code) and the start program itself.
 /// </summary>

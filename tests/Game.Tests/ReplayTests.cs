@@ -7,7 +7,7 @@ using SimpleLocalization.Models;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 and 11: a run's replay played, saved, listed, opened and deleted; the replay files' rules.</summary>
+/// <summary>A run's replay played, saved, listed, opened and deleted; the replay files' rules.</summary>
 public class ReplayTests : GameTest
 {
     /// <summary>A run on Level1 behind the launch's quit check, with a hit on the head, up to the replay button.</summary>
