@@ -151,10 +151,10 @@ public static class App
         var desired = new List<GoalVariant>
                           {
                               new GoalVariant(GoalType.Score, true, null, 10, i => i * 2000),
-                              new GoalVariant(GoalType.Score, false, null, 10, i => i * MANUAL_MODE_PRICE),
+                              new GoalVariant(GoalType.Score, false, null, 10, i => i * 10000),
 
                               new GoalVariant(GoalType.ScoreWithoutVehicle, true, null, 10, i => i * 1500, 20),
-                              new GoalVariant(GoalType.ScoreWithoutVehicle, false, null, 10, i => i * MANUAL_MODE_PRICE, 20),
+                              new GoalVariant(GoalType.ScoreWithoutVehicle, false, null, 10, i => i * 10000, 20),
 
                               new GoalVariant(GoalType.Air, true, null, 5, i => 1 + i),
                               new GoalVariant(GoalType.Air, false, null, 10, i => i * 5),
@@ -183,10 +183,10 @@ public static class App
                               new GoalVariant(GoalType.Bones, false, "Head", 5, i => i * 20, 30),
 
                               new GoalVariant(GoalType.Score, true, null, 10, i => 20000 + i * 3000, 158),
-                              new GoalVariant(GoalType.Score, false, null, 10, i => EDITOR_PRICE + i * 30000, 158),
+                              new GoalVariant(GoalType.Score, false, null, 10, i => 100000 + i * 30000, 158),
 
                               new GoalVariant(GoalType.ScoreWithoutVehicle, true, null, 10, i => 15000 + i * 1500, 158),
-                              new GoalVariant(GoalType.ScoreWithoutVehicle, false, null, 10, i => EDITOR_PRICE + i * MANUAL_MODE_PRICE, 158),
+                              new GoalVariant(GoalType.ScoreWithoutVehicle, false, null, 10, i => 100000 + i * 10000, 158),
                               
                               new GoalVariant(GoalType.Air, true, null, 4, i => 6 + i, 180),
                               new GoalVariant(GoalType.Air, false, null, 5, i => 50 + i * 5, 158),

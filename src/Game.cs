@@ -529,16 +529,16 @@ public class Game : MonoBehaviour
 		    if (!_isManualModeOpened)
 		    {
 		        // Manual mode costs 10000 coins. With fewer coins only a notice is shown.
-		        if (App.UserData.Coins.Value < 10000)
+		        if (App.UserData.Coins.Value < App.MANUAL_MODE_PRICE)
 		        {
-		            MessageBox.Show(string.Format(Sl.GetValue("NotEnoughMoneyForManual"), "<color=#CCAA00>" + 10000 + "</color>"), null);
+		            MessageBox.Show(string.Format(Sl.GetValue("NotEnoughMoneyForManual"), "<color=#CCAA00>" + App.MANUAL_MODE_PRICE + "</color>"), null);
 		        }
 		        else
 		        {
-		            MessageBox.Show(string.Format(Sl.GetValue("BuyManualDialog"), "<color=#CCAA00>" + 10000 + "</color>"),
+		            MessageBox.Show(string.Format(Sl.GetValue("BuyManualDialog"), "<color=#CCAA00>" + App.MANUAL_MODE_PRICE + "</color>"),
 		                new MessageBoxConfig().SetOkAction(s =>
 		                {
-		                    Coins = App.UserData.Coins.Value - 10000;
+		                    Coins = App.UserData.Coins.Value - App.MANUAL_MODE_PRICE;
 		                    App.UserData.SetAndSaveItemBuyStatus("Manual Mode", true);
 		                    _isManualModeOpened = true;
 		                    _manualModeLock.gameObject.SetActive(false);

@@ -118,7 +118,7 @@ public class MainScreen : BaseMenuScreen
             }
 
             // The editor costs 100000 coins. If the player has fewer, the click does nothing.
-            if (App.UserData.Coins.Value < 100000)
+            if (App.UserData.Coins.Value < App.EDITOR_PRICE)
             {
                 return;
             }
@@ -126,7 +126,7 @@ public class MainScreen : BaseMenuScreen
             MessageBox.Show(string.Format(Sl.GetValue("BuyDialog"), Sl.GetValue("LEVELEDITOR")),
             new MessageBoxConfig().SetOkAction(s =>
             {
-                App.UserData.Coins.SetAndSave(App.UserData.Coins.Value - 100000);
+                App.UserData.Coins.SetAndSave(App.UserData.Coins.Value - App.EDITOR_PRICE);
                 App.UserData.SetAndSaveItemBuyStatus("Level Editor", true);
                 // Unlocks the editor for this session too, so the next click opens the custom
                 // levels screen.
@@ -305,8 +305,8 @@ public class MainScreen : BaseMenuScreen
             return;
         }
 
-        _editorLockCoinsText.text = 100000.ToString();
-        _isEnoughEditorCoins = App.UserData.Coins.Value >= 100000;
+        _editorLockCoinsText.text = App.EDITOR_PRICE.ToString();
+        _isEnoughEditorCoins = App.UserData.Coins.Value >= App.EDITOR_PRICE;
         _editorButton.interactable = _isEditorOpen || _isEnoughEditorCoins;
         _editorLockCoinsText.color = _isEnoughEditorCoins ? _canBuyColor : _originPriceColor;
         _editorLockImage.transform.eulerAngles = Vector3.zero;
