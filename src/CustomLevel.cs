@@ -50,7 +50,7 @@ public class CustomLevel
         foreach (var info in LevelItemsInfo)
         {
             counter++;
-            var resource = (LevelItem)Object.Instantiate(Resources.Load<LevelItem>("LevelEditorItems/" + info.Name));
+            var resource = Object.Instantiate(Resources.Load<LevelItem>("LevelEditorItems/" + info.Name));
             resource.SetItem(info.Position.ToVector3(), info.Rotation.ToVector3(), info.Scale.ToVector3(), info.Speed);
             resource.Content.name = counter + " " + resource.Content.name;
             resource.Content.parent = level.transform;

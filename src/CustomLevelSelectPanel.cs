@@ -21,7 +21,7 @@ public class CustomLevelSelectPanel : MonoBehaviour, IClickPerformable
         App.SortCustomLevelsInfos();
         foreach (CustomLevel customLevelInfo in App.CustomLevels)
         {
-            CustomLevelScrollElement e = (CustomLevelScrollElement)Instantiate(_elementPrefab);
+            CustomLevelScrollElement e = Instantiate(_elementPrefab);
             e.RectTransform.SetParent(_content);
             // Reset scale because reparenting into the scaled content can change it.
             e.RectTransform.localScale = Vector3.one;

@@ -262,12 +262,12 @@ public class Game : MonoBehaviour
         
 		// An existing doll in the scene is used first. Otherwise one is loaded by the saved name.
 		// The level below follows the same rule.
-		Doll = FindObjectOfType<Doll>() ?? (Doll) Instantiate(Resources.Load<Doll>("Dolls/" + _dollName));
+		Doll = FindObjectOfType<Doll>() ?? Instantiate(Resources.Load<Doll>("Dolls/" + _dollName));
 		Doll.transform.SetParent(transform);
 		_cameraFollow.Target = Doll.TransformToFollow;
         if (App.CustomLevel == null)
         {
-            Level = FindObjectOfType<Level>() ?? (Level)Instantiate(Resources.Load<Level>("Levels/" + App.CurrentLevelName));
+            Level = FindObjectOfType<Level>() ?? Instantiate(Resources.Load<Level>("Levels/" + App.CurrentLevelName));
             Level.SetPropPlaceholdersVisibility(false);
         }
         else
@@ -298,7 +298,7 @@ public class Game : MonoBehaviour
             {
                 continue;
             }
-			_props[i] = (Prop)Instantiate(Resources.Load<Prop>("Props/" + _propNames[i]));
+			_props[i] = Instantiate(Resources.Load<Prop>("Props/" + _propNames[i]));
 		    _props[i].transform.position = Level.PropPlaceholders[i].transform.position;
 			_props[i].transform.parent = transform;
 			_props[i].name = "prop" + i;
@@ -311,7 +311,7 @@ public class Game : MonoBehaviour
         }
         if (!string.IsNullOrEmpty(_vehicleName))
         {
-			Vehicle = (Vehicle)Instantiate(Resources.Load<Vehicle>("Vehicles/" + _vehicleName));
+			Vehicle = Instantiate(Resources.Load<Vehicle>("Vehicles/" + _vehicleName));
 			Vehicle.transform.parent = transform;
 		}
 
@@ -759,7 +759,7 @@ public class Game : MonoBehaviour
                     Destroy(_props[_propPlaceholder.Index].gameObject);
                 }
 				_propNames[_propPlaceholder.Index] = scrollElement.Name;
-				_props[_propPlaceholder.Index] = (Prop)Instantiate(Resources.Load<Prop>("Props/" + _propNames[_propPlaceholder.Index]));
+				_props[_propPlaceholder.Index] = Instantiate(Resources.Load<Prop>("Props/" + _propNames[_propPlaceholder.Index]));
 			    _props[_propPlaceholder.Index].transform.position = Level.PropPlaceholders[_propPlaceholder.Index].transform.position;
 				_props[_propPlaceholder.Index].transform.parent = transform;
 				_props[_propPlaceholder.Index].name = "prop" + _propPlaceholder.Index;
@@ -788,7 +788,7 @@ public class Game : MonoBehaviour
 				}
 				else
 				{
-					Vehicle = (Vehicle)Instantiate(Resources.Load<Vehicle>("Vehicles/" + _vehicleName));
+					Vehicle = Instantiate(Resources.Load<Vehicle>("Vehicles/" + _vehicleName));
 					Vehicle.transform.parent = transform;
 				}
 
@@ -811,7 +811,7 @@ public class Game : MonoBehaviour
 				Doll.BreakHolders -= DollOnBreakHolders;
                 Destroy(Doll.gameObject);
 				_dollName = scrollElement.Name;
-				Doll = (Doll)Instantiate(Resources.Load<Doll>("Dolls/" + _dollName));
+				Doll = Instantiate(Resources.Load<Doll>("Dolls/" + _dollName));
 				Doll.transform.SetParent(transform);
 				_cameraFollow.Target = Doll.TransformToFollow;
 				// Same trick as in Start: this keeps the current pose index for the new doll.

@@ -128,7 +128,7 @@ public class LevelEditor : MonoBehaviour
 	private LevelItem LoadItem(string levelItemName)
 	{
 		// Throws if no prefab in Resources/LevelEditorItems has this name.
-		var levelItem = (LevelItem) Instantiate(_levelItemsPrefabs[levelItemName]);
+		var levelItem = Instantiate(_levelItemsPrefabs[levelItemName]);
 		levelItem.OnLevelItemClicked += OnLevelItemClicked;
 		levelItem.transform.SetParent(transform, false);
 		_levelItems.Add(levelItem);

@@ -58,7 +58,7 @@ public class LevelEditorItemPanel : MonoBehaviour
         // icon later reports the sprite name back as the item name.
         var sprite = Resources.Load<Sprite>("LevelEditorItemsIcons/" + item.Name);
 
-        var newLevelItem = (LevelItemIcon) Instantiate(_item);
+        var newLevelItem = Instantiate(_item);
         newLevelItem.SetItemIcon(sprite);
 
         newLevelItem.transform.SetParent(_itemsParent, false);

@@ -69,7 +69,7 @@ public class LevelSelectPanel : MonoBehaviour, IClickPerformable
 
         for (int i = 0; i < App.LevelNames.Count; i++)
         {
-            ScrollElement element = (ScrollElement)Object.Instantiate(_elementPrefab);
+            ScrollElement element = Object.Instantiate(_elementPrefab);
             element.RectTransform.SetParent(_content);
             element.RectTransform.localScale = Vector3.one;
             _elements[i] = element;

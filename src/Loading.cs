@@ -125,7 +125,7 @@ public class Loading : MonoBehaviour
         {
             // Created lazily from Resources/Loading and kept across scene loads, so every later
             // load reuses this one instance.
-            _instance = (Loading) Instantiate(Resources.Load<Loading>("Loading"));
+            _instance = Instantiate(Resources.Load<Loading>("Loading"));
             _instance._canvasGroup = _instance.GetComponent<CanvasGroup>();
             DontDestroyOnLoad(_instance.gameObject);
         }

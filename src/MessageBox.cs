@@ -46,7 +46,7 @@ public class MessageBox : MonoBehaviour
         if (_instance == null)
         {
             // Created lazily from Resources/MessageBox and kept across scene loads, like Loading.
-            _instance = (MessageBox) Instantiate(Resources.Load<MessageBox>("MessageBox"));
+            _instance = Instantiate(Resources.Load<MessageBox>("MessageBox"));
             DontDestroyOnLoad(_instance.gameObject);
             _instance.Init();
         }

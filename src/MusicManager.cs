@@ -91,7 +91,7 @@ public class MusicManager : MonoBehaviour
 		if (_instance != null)
 			return;
 		
-		_instance = Instantiate(Resources.Load<MusicManager>(typeof(MusicManager).Name)) as MusicManager;
+		_instance = Instantiate(Resources.Load<MusicManager>(typeof(MusicManager).Name));
 	}
 	
 	/// <summary>

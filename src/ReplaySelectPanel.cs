@@ -23,7 +23,7 @@ public class ReplaySelectPanel : MonoBehaviour
 		int i		= 0;
 		foreach (KeyValuePair<string, DismountData> data in App.ReplaysData)
 		{
-			ReplayScrollElement replayElement	= (ReplayScrollElement)Instantiate(_elementPrefab);
+			ReplayScrollElement replayElement	= Instantiate(_elementPrefab);
 			replayElement.transform.SetParent(_content);
 			// Reparenting under a canvas can alter scale, so it is reset to one.
 			replayElement.transform.localScale	= Vector3.one;

@@ -45,7 +45,7 @@ public class Spawner : MonoBehaviour
 		// drives them.
 		for (int i = 0; i < _amount; i++)
 		{
-			Rigidbody spawned		= (Rigidbody)Instantiate(_prefabs[ids[i]], transform.position, Quaternion.Euler(0, 0, Random.Range(0, 360)));
+			Rigidbody spawned		= Instantiate(_prefabs[ids[i]], transform.position, Quaternion.Euler(0, 0, Random.Range(0, 360)));
 			spawned.name			= "spawned" + i;
 			spawned.transform.parent	= transform;
 			spawned.isKinematic		= true;
@@ -57,7 +57,7 @@ public class Spawner : MonoBehaviour
 		for (int i = 0; i < _amount; i++)
 		{
 			// Positions are random within the gizmo box centred on the spawner.
-			Rigidbody spawned	= (Rigidbody)Instantiate(_prefabs[_ids[i]], transform.position + new Vector3(Random.Range(-_zone.x * 0.5f, _zone.x * 0.5f), Random.Range(-_zone.y * 0.5f, _zone.y * 0.5f)), Quaternion.Euler(0, 0, Random.Range(0, 360)));
+			Rigidbody spawned	= Instantiate(_prefabs[_ids[i]], transform.position + new Vector3(Random.Range(-_zone.x * 0.5f, _zone.x * 0.5f), Random.Range(-_zone.y * 0.5f, _zone.y * 0.5f)), Quaternion.Euler(0, 0, Random.Range(0, 360)));
 			spawned.name		= "spawned" + i;
 			spawned.transform.parent	= transform;
 			spawned.AddForce(Vector3.down * Random.Range(_minStartSpeed, _maxStartSpeed), ForceMode.VelocityChange);

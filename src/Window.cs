@@ -133,7 +133,7 @@ public class Window : MonoBehaviour, IClickPerformable
 
     private ScrollElement CreateElement()
     {
-        ScrollElement element = (ScrollElement) Instantiate(_elementPrefab);
+        ScrollElement element = Instantiate(_elementPrefab);
         element.RectTransform.SetParent(_content);
         element.RectTransform.localScale = Vector3.one;
         return element;
