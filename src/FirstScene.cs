@@ -47,10 +47,10 @@ public class FirstScene : MonoBehaviour
 			// A backup loaded from the menu starts the game here again: the lists are read anew.
 			App.ReplaysData.Clear();
 			App.CustomLevels.Clear();
-			string[] rn		= ReplayManager.LoadReplaysNames();
-			for (int i = 0; i < rn.Length; i++)
+			string[] replaysNames		= ReplayManager.LoadReplaysNames();
+			for (int i = 0; i < replaysNames.Length; i++)
 			{
-				App.AddReplayData(rn[i], ReplayManager.LoadReplayAdditionalData<DismountData>(rn[i]), false);
+				App.AddReplayData(replaysNames[i], ReplayManager.LoadReplayAdditionalData<DismountData>(replaysNames[i]), false);
 			}
 			// Sorting once after loading avoids re-sorting on each add, which passes false.
 			App.SortReplaysData();

@@ -58,15 +58,15 @@ public class LevelEditorItemPanel : MonoBehaviour
         // icon later reports the sprite name back as the item name.
         var sprite = Resources.Load<Sprite>("LevelEditorItemsIcons/" + item.Name);
 
-        var newLevelItem = Instantiate(_item);
-        newLevelItem.SetItemIcon(sprite);
+        var newItemIcon = Instantiate(_item);
+        newItemIcon.SetItemIcon(sprite);
 
-        newLevelItem.transform.SetParent(_itemsParent, false);
-        newLevelItem.gameObject.SetActive(true);
+        newItemIcon.transform.SetParent(_itemsParent, false);
+        newItemIcon.gameObject.SetActive(true);
 
-        newLevelItem.OnClicked += OnItemIconClicked;
+        newItemIcon.OnClicked += OnItemIconClicked;
 
-        _levelItemsIcons.Add(newLevelItem);
+        _levelItemsIcons.Add(newItemIcon);
     }
 
     private void OnItemIconClicked(string levelItemIconName)

@@ -148,8 +148,8 @@ public class LevelItem : MonoBehaviour
         if (saw != null)
             saw.RotateSpeed = CurrentSpeed * _speedMultiplier;
 
-        var t = GetComponentInChildren<AngularVelocity>();
-        if (t != null)
-            t.Velocity = CurrentSpeed * _speedMultiplier;
+        var angularVelocity = GetComponentInChildren<AngularVelocity>();
+        if (angularVelocity != null)
+            angularVelocity.Velocity = CurrentSpeed * _speedMultiplier;
     }
 }
